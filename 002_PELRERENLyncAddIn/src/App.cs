@@ -1,0 +1,235 @@
+using PELREREN.Lync.AddIn.Class;
+using PELREREN.Lync.AddIn.ViewModels;
+using PELREREN.Lync.AddIn.Windows;
+using PELREREN.Lync.Common;
+using Microsoft.Lync.Model;
+using Microsoft.Lync.Model.Conversation;
+using System;
+using System.Configuration;
+using System.Threading;
+using System.Windows;
+using System.Windows.Interop;
+using PELREREN.Lync.AddIn.Windows;
+using PELREREN.Lync.AddIn.Class;
+using PELREREN.Lync.Common;
+using System.Diagnostics;
+
+namespace PELREREN.Lync.AddIn
+{
+    /// <summary>
+    /// App.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class App : Application
+    {
+        Thread IsViewOrgTh;
+
+        /// <summary>
+        /// OnStartup
+        /// </summary>
+        /// <param name="e"><see cref="StartupEventArgs"/></param>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
+            {
+                Process[] pArr = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
+                for (int i = 1; i < pArr.Length; i++)
+                {
+                    pArr[i].Kill();
+                    pArr[i].Close();
+                }
+            }
+
+            NativeAPI.RunLync();
+            Log.LogUrl = AddinSetting.Setting.WebServiceURL;
+
+            ViewModel = new AddinViewModel();
+            NativeAPI.SetDragDrop();
+            if (ViewModel.MainViewType == "0")
+                AddinActive();
+            else
+                DockActive();
+
+            ViewModel.LyncStateEvent = new Action<ClientState>(LyncStateChanged);
+
+            ViewModel.Lync.ConversationManager.ConversationAdded += new EventHandler<ConversationManagerEventArgs>(ConversationManager_ConversationAdded);
+
+            base.OnStartup(e);
+        }
+
+        private void p_Exited(object sender, EventArgs e)
+        {
+            Environment.Exit(0);
+        }
+
+        /// <summary>
+        /// DockActive
+        /// </summary>
+        public void DockActive()
+        {
+            Current.MainWindow = new AddinMain();
+            NativeAPI.DockLync(new WindowInteropHelper(Current.MainWindow).EnsureHandle());
+        }
+
+        private void AddinActive()
+        {
+            try
+            {
+                Current.MainWindow = new AddinMain();
+                AddinButton adButoon = new AddinButton();
+
+                IntPtr LyncHandle = new WindowInteropHelper(Current.MainWindow).EnsureHandle();
+                IntPtr ButtonHandle = new WindowInteropHelper(adButoon).EnsureHandle();
+                while (!NativeAPI.AddinLync(LyncHandle, ButtonHandle))
+                {
+                    Thread.Sleep(500);
+                }
+                adButoon.SetIsSkype(NativeAPI.Setting.IsSkype);
+                NativeAPI.ButtonClickCallback = new Action<int>(ButtonClickCallback);
+            }
+            catch (System.Exception ex)
+            {
+                Log.Write(ex, AddinSetting.LogModel);
+                Environment.Exit(0);
+            }
+        }
+
+        /// <summary>
+        /// ButtonClickCallback
+        /// </summary>
+        /// <param name="index"><see cref="Int32"/></param>
+        public void ButtonClickCallback(int index)
+        {
+            App.Current.Dispatcher.Invoke(
+                  new Action(() =>
+                  {
+                      switch (index)
+                      {
+                          case 0:
+                              ViewModel.AddinButtonSelected = false;
+                              ViewModel.AddinMainVisibility = Visibility.Hidden;
+                              break;
+                          case 1:
+                              ViewModel.AddinButtonSelected = true;
+                              ViewModel.AddinMainVisibility = Visibility.Visible;
+                              break;
+                      }
+                  }));
+        }
+
+        private void ConversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
+        {
+            e.Conversation.ParticipantAdded += new EventHandler<ParticipantCollectionChangedEventArgs>(Conversation_ParticipantAdded);
+        }
+
+        private void Conversation_ParticipantAdded(object sender, ParticipantCollectionChangedEventArgs e)
+        {
+            ((Conversation)sender).Modalities[ModalityTypes.InstantMessage].BeginConnect(null, null);
+        }
+
+        /// <summary>
+        /// LyncStateChanged
+        /// </summary>
+        /// <param name="e"><see cref="ClientState"/></param>
+        public void LyncStateChanged(ClientState e)
+        {
+            switch (e)
+            {
+                case ClientState.SignedIn:
+                    if (!AddinSetting.Setting.IsRun)
+                    {
+                        AddinSetting.Setting.IsRun = true;
+                        IsViewOrg();
+                    }
+                    break;
+                case ClientState.SignedOut:
+                case ClientState.SigningOut:
+                    if (AddinSetting.Setting.IsRun)
+                    {
+                        AddinSetting.Setting.IsRun = false;
+                        IsViewOrg();
+                    }
+                    break;
+            }
+        }
+
+        private void IsViewOrg()
+        {
+            if (IsViewOrgTh != null)
+                IsViewOrgTh.Abort();
+
+            if (AddinSetting.Setting.IsRun)
+            {
+                this.IsViewOrgTh = new Thread(ViewOrg);
+                IsViewOrgTh.IsBackground = true;
+            }
+            else
+            {
+                this.IsViewOrgTh = new Thread(HideOrg);
+                IsViewOrgTh.IsBackground = true;
+            }
+            IsViewOrgTh.Start();
+
+        }
+
+        private void ViewOrg()
+        {
+            try
+            {
+                if (ViewModel.MainViewType == "0")
+                {
+                    while (!NativeAPI.LyncAutomationEventAdd())
+                    {
+                        Thread.Sleep(500);
+                    }
+
+                    ButtonClickCallback(1);
+                    NativeAPI.ViewReflush(true, true);
+                }
+                else
+                    NativeAPI.ViewReflush(true, false);
+                App.Current.Dispatcher.Invoke(
+                new Action(() =>
+                {
+                    try
+                    {
+                        ViewModel.AddinMainVisibility = Visibility.Visible;
+                        ViewModel.AddinButtonVisibility = Visibility.Visible;
+                        (Current.MainWindow as AddinMain).AddinSetData();
+                    }
+                    catch
+                    { }
+                }));
+            }
+            catch (ThreadAbortException) { }
+            catch (Exception ex)
+            {
+                Log.Write(ex, AddinSetting.LogModel);
+            }
+        }
+
+        private void HideOrg()
+        {
+            if (ViewModel.MainViewType == "0")
+                NativeAPI.ViewReflush(false, true);
+            else
+                NativeAPI.ViewReflush(false, false);
+            App.Current.Dispatcher.Invoke(
+                new Action(() =>
+                {
+                    try
+                    {
+                        ViewModel.AddinMainVisibility = Visibility.Hidden;
+                        ViewModel.AddinButtonVisibility = Visibility.Hidden;
+                        (Current.MainWindow as AddinMain).AddinDelData();
+                    }
+                    catch
+                    { }
+                }));
+        }
+
+        /// <summary>
+        /// ViewModel
+        /// </summary>
+        public static AddinViewModel ViewModel { get; set; }
+    }
+}
