@@ -54,6 +54,13 @@ namespace PELREREN.Lync.Tests
             get { lock (output) return string.Join("\n", output); }
         }
 
+        /// <summary>Waits a few seconds for the stand-in to print the text.</summary>
+        public bool Printed(string text)
+        {
+            for (int i = 0; i < 50 && !Output.Contains(text); i++) Thread.Sleep(100);
+            return Output.Contains(text);
+        }
+
         public void Dispose()
         {
             server.Kill();

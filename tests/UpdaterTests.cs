@@ -62,26 +62,31 @@ namespace PELREREN.Lync.Tests
             using var lync = Process.Start(Path.Combine(work, "Lync"), "300");
 
             using var updater = StartUpdater(work, records);
-            string ok = "";
-            for (int i = 0; i < 120 && ok == "" && !updater.HasExited; i++)
-            {
-                Thread.Sleep(500);
-                ok = Xdotool("search", "--name", "^OK$");
-            }
-            Assert.NotEqual("", ok);
-            var names = Xdotool("search", "--name", ".").Split('\n').Select(w => Xdotool("getwindowname", w));
-            Assert.Contains("업데이트 완료", names);
-            Xdotool("mousemove", "--window", ok.Split('\n')[0], "5", "5", "click", "1");
-            Assert.True(updater.WaitForExit(30000));
-
             try
             {
+                // The completion window shows its title and an OK button; OK ends the program.
+                string ok = "";
+                bool shown = false;
+                for (int i = 0; i < 120 && !shown && !updater.HasExited; i++)
+                {
+                    Thread.Sleep(500);
+                    ok = Xdotool("search", "--name", "^OK$");
+                    shown = ok != "" && Xdotool("search", "--name", ".").Split('\n').Any(w => Xdotool("getwindowname", w) == "업데이트 완료");
+                }
+                Assert.True(shown);
+                for (int i = 0; i < 30 && !updater.HasExited; i++)
+                {
+                    Xdotool("mousemove", "--window", ok.Split('\n')[0], "5", "5", "click", "1");
+                    updater.WaitForExit(1000);
+                }
+                Assert.True(updater.HasExited);
+
                 Assert.Equal(0, updater.ExitCode);
                 Assert.Equal("new file", File.ReadAllText(InstallFolder + "/sub/file.txt"));
                 Assert.Equal("main", File.ReadAllText(InstallFolder + "/main.txt"));
                 Assert.False(File.Exists("/PELREREN/evil.txt") || File.Exists(Path.Combine(work, "evil.txt")));
                 Assert.False(Directory.Exists(InstallFolder + "/UpdateData"));
-                Assert.Contains("UPDATE UpdateFiles.zip", portal.Output);
+                Assert.True(portal.Printed("UPDATE UpdateFiles.zip"));
                 Assert.Equal(new[] { "Stop", "Uninstall", "Install", "Start" }, File.ReadAllLines(Path.Combine(records, Service + ".log")));
                 Assert.Contains("status=Running", File.ReadAllLines(Path.Combine(records, Service + ".txt")));
                 Assert.True(lync.WaitForExit(5000));
@@ -90,6 +95,7 @@ namespace PELREREN.Lync.Tests
             {
                 Directory.Delete("/PELREREN", true);
                 if (!lync.HasExited) lync.Kill();
+                if (!updater.HasExited) updater.Kill();
             }
         }
 
