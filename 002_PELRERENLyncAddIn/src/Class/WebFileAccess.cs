@@ -103,6 +103,7 @@ namespace PELREREN.Lync.AddIn.Class
             WebClient wc = null;
             try
             {
+                Directory.CreateDirectory(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger");
                 foreach (var item in AddinSetting.Setting.EPUpDateNames)
                 {
 

@@ -6,9 +6,6 @@ namespace PELREREN.Lync.AddIn.Controls
     using PELREREN.Lync.Common;
     using Microsoft.Lync.Model;
     using Microsoft.Lync.Model.Conversation;
-    using Microsoft.Lync.Model.Conversation.AudioVideo;
-    using Microsoft.Lync.Model.Group;
-    using Microsoft.Lync.Model.Search;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -27,6 +27,8 @@ namespace PELREREN.Lync.AddIn.Controls
                 App.ViewModel.SearchInit = SearchInit;
                 App.ViewModel.SetOrg = SetOrg;
                 App.ViewModel.SetItem = SetItem;
+                OrgCMain.ItemsSource = App.ViewModel.RootItem.Child;
+                SearchMain.ItemsSource = App.ViewModel.SerarchItem.Child;
 
                 // Both lists send expand clicks to the same handler; the item's IsSearch flag
                 // decides which flat list gets the children.

@@ -10,7 +10,7 @@ using PELREREN.Lync.Common;
 
 using PELREREN.Lync.AddIn.ViewModels;
 using System.ComponentModel;
-using PELREREN.Lync.AddIn.Class.AddinSetting;
+using static PELREREN.Lync.AddIn.Class.AddinSetting;
 
 namespace PELREREN.Lync.AddIn.Windows.Message
 {
@@ -196,8 +196,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 {
                     ListData.MessageType = 2;
                 }
-                // UnRead is the inverse of the check box: checking it sets UnRead to false.
-                ListData.UnRead = !(UnReadCh.IsChecked == true);
+                // A checked Unread box asks for unread messages only.
+                ListData.UnRead = UnReadCh.IsChecked == true;
 
                 ((IBaseModel)ListData).SelfSip = LogModel.SelfSip;
                 ((IBaseModel)ListData).Version = LogModel.Version;
@@ -392,10 +392,9 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             MessageBoxViewModel TempViewModel = (sender as TextBox).DataContext as MessageBoxViewModel;
             if (TempViewModel != null)
             {
-                // Unlike Enter, losing focus saves any text that differs from the current name,
-                // including empty text. Saving empty text on a new box does not count as a change,
-                // so it cancels.
-                if ((sender as TextBox).Text != TempViewModel.Model.Name)
+                // Like Enter, an empty text cancels: a new box is dropped and an existing box keeps
+                // its name. Any other text that differs from the current name is saved.
+                if ((sender as TextBox).Text.Length > 0 && (sender as TextBox).Text != TempViewModel.Model.Name)
                 {
                     BoxChangeSave(TempViewModel, (sender as TextBox).Text);
                 }
@@ -725,10 +724,9 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 NumP.Visibility = System.Windows.Visibility.Visible;
             }
 
-            // Hides ">" once the page is past the last full group of five. MaxPage 12 hides it
-            // from page 11 on. When MaxPage is a multiple of 5, for example 10, it stays visible
-            // on the last group.
-            if (ListData.Page > ListData.MaxPage - (ListData.MaxPage % 5))
+            // Hides ">" on the last group of five. MaxPage 12 hides it from page 11 on, MaxPage 10
+            // from page 6 on.
+            if ((ListData.Page - 1) / 5 == (ListData.MaxPage - 1) / 5)
             {
                 NumN.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -761,8 +759,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// </summary>
         private void SearchTextIn_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // FocusableChanged reacts to the Focusable property, not to keyboard focus. When
-            // Focusable is false, the placeholder shows only for empty text.
+            // Wired to IsKeyboardFocusedChanged: while the field has keyboard focus the placeholder
+            // is hidden; without it, the placeholder shows only for empty text.
             if (e.NewValue as System.Nullable<bool> == true)
             {
                 SearchP.Visibility = System.Windows.Visibility.Collapsed;
@@ -1089,7 +1087,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 // Reply, reply all and forward act only on the first selected message.
                 MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
 
-                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.AllAnswe);
+                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.All);
                 Message.Show();
                 App.ViewModel.MessageWindows.Add(Message);
             }
@@ -1108,7 +1106,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             {
                 MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
 
-                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.Answe);
+                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.retrun);
                 Message.Show();
                 App.ViewModel.MessageWindows.Add(Message);
             }

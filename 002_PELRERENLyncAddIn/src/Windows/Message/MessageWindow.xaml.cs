@@ -13,8 +13,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Data;
 using PELREREN.Lync.AddIn.Class;
-using PELREREN.Lync.AddIn.MFL;
-using PELREREN.Lync.AddIn.Contact;
 using PELREREN.Lync.Common;
 
 namespace PELREREN.Lync.AddIn.Windows.Message
