@@ -173,6 +173,13 @@ namespace PELREREN.Lync.Tests
         }
 
         [Fact]
+        public void FailedUploadGivesNoKeys()
+        {
+            var model = new MessageSendInfo { UserKey = "U002" };
+            Assert.Equal("", WebAccess.SaveMessageFile(model.Files, model, "http://portal.example/lyncaddin/NoUpload/", "http://portal.example/", "U002"));
+        }
+
+        [Fact]
         public void LogReachesTheServiceAndNeverThrows()
         {
             Log.LogUrl = PortalFixture.Api;

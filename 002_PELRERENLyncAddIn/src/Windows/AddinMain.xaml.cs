@@ -48,7 +48,16 @@ namespace PELREREN.Lync.AddIn.Windows
             Root.Model.SelfSip = Root.Model.Sip;
             Root.Model.Version = AddinSetting.LogModel.Version;
 
-            DataSet ds = WebAccess.GetDate<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetLogin", Root.Model);
+            DataSet ds = null;
+            try
+            {
+                ds = WebAccess.GetDate<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetLogin", Root.Model);
+            }
+            catch (Exception ex)
+            {
+                Log.Write(ex, AddinSetting.LogModel);
+            }
+
             if (ds == null || ds.Tables[0].Rows.Count == 0)
             {
                 MessageBox.Show(AddinSetting.Setting.Lang_LoginErrorText, AddinSetting.Setting.Lang_Error, MessageBoxButton.OK, MessageBoxImage.Error);
