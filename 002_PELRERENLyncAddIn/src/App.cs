@@ -42,9 +42,9 @@ namespace PELREREN.Lync.AddIn
             NativeAPI.RunLync();
             NativeAPI.LyncProcess.Exited += new EventHandler(p_Exited);
             Log.LogUrl = AddinSetting.Setting.WebServiceURL;
-            if (PELREREN.Lync.AddIn.Properties.Settings.Default.DownPath == "")
-                PELREREN.Lync.AddIn.Properties.Settings.Default.DownPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
-            AddinSetting.Setting.DownLoadFolder = PELREREN.Lync.AddIn.Properties.Settings.Default.DownPath;
+            if (AddIn.Properties.Settings.Default.DownPath == "")
+                AddIn.Properties.Settings.Default.DownPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
+            AddinSetting.Setting.DownLoadFolder = AddIn.Properties.Settings.Default.DownPath;
 
             ViewModel = new AddinViewModel();
             NativeAPI.SetDragDrop();

@@ -34,6 +34,7 @@ namespace PELREREN.Lync.AddIn.Controls
                 // decides which flat list gets the children.
                 OrgCMain.AddHandler(OrgItem.ExtendEvent, new RoutedEventHandler(DeptExtend));
                 SearchMain.AddHandler(OrgItem.ExtendEvent, new RoutedEventHandler(DeptExtend));
+                SearchTextBox.TextChanged += new TextChangedEventHandler(AddinSearchData);
             }
         }
 
