@@ -16,12 +16,10 @@ namespace Microsoft.Lync.Model.Conversation
 
     public class Participant
     {
-        public Contact Contact { get; internal set; }
     }
 
     public class ParticipantCollectionChangedEventArgs : EventArgs
     {
-        public Participant Participant { get; internal set; }
     }
 
     public class ConversationManagerEventArgs : EventArgs
@@ -33,16 +31,13 @@ namespace Microsoft.Lync.Model.Conversation
     {
         public event EventHandler<ParticipantCollectionChangedEventArgs> ParticipantAdded;
 
-        public List<Participant> Participants { get; } = new List<Participant>();
-
         public Dictionary<ModalityTypes, Modality> Modalities { get; } = new Dictionary<ModalityTypes, Modality> { { ModalityTypes.InstantMessage, new Modality() } };
 
         public Participant AddParticipant(Contact contact)
         {
-            Participant participant = new Participant { Contact = contact };
-            Participants.Add(participant);
+            Participant participant = new Participant();
             if (ParticipantAdded != null)
-                ParticipantAdded(this, new ParticipantCollectionChangedEventArgs { Participant = participant });
+                ParticipantAdded(this, new ParticipantCollectionChangedEventArgs());
             return participant;
         }
     }
@@ -51,12 +46,9 @@ namespace Microsoft.Lync.Model.Conversation
     {
         public event EventHandler<ConversationManagerEventArgs> ConversationAdded;
 
-        public List<Conversation> Conversations { get; } = new List<Conversation>();
-
         public Conversation AddConversation()
         {
             Conversation conversation = new Conversation();
-            Conversations.Add(conversation);
             if (ConversationAdded != null)
                 ConversationAdded(this, new ConversationManagerEventArgs { Conversation = conversation });
             return conversation;

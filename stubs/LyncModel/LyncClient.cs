@@ -1,14 +1,12 @@
 // Stand-in for the Lync client SDK (Microsoft.Lync.Model), the API of the Lync host program: only
 // the members that the add-in calls. It is a plain stand-in that lets the add-in's code run: there
-// is no Lync here, so the client is signed in as LYNC_SIP when that is set, else signed out, and
-// conversations are kept in memory.
+// is no Lync here, so the client is signed in as LYNC_SIP when that is set, else signed out.
 using System;
-using System.Collections.Generic;
 using Microsoft.Lync.Model.Conversation;
 
 namespace Microsoft.Lync.Model
 {
-    public enum ClientState { Invalid, SignedOut, SigningIn, SignedIn, SigningOut }
+    public enum ClientState { SignedOut, SignedIn, SigningOut }
 
     public class ClientStateChangedEventArgs : EventArgs
     {

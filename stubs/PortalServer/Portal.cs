@@ -140,7 +140,7 @@ namespace PELREREN.Lync.PortalServer
         {
             string text = model.SearchText ?? "";
             if (text.Length < 2) return OrgTables(Enumerable.Empty<Dept>(), Enumerable.Empty<Person>());
-            return OrgTables(org.Depts.Where(d => Has(d.Name, text)),
+            return OrgTables(org.Depts.Where(d => Has(d.Name, text) || Has(d.Address, text)),
                 org.People.Where(p => Has(DeptName(p.Dept), text) || Has(p.Name, text) || Has(org.Company.Name, text) || Has(p.Address, text) || Has(p.Position, text)));
         }
 
@@ -192,6 +192,7 @@ namespace PELREREN.Lync.PortalServer
                 l.FromBox = box.PKey;
                 l.Box = trash;
             }
+            foreach (var l in letters.Where(l => l.UserKey == model.UserKey && l.FromBox == box.Key)) l.FromBox = box.PKey;
             boxes.Remove(box);
             return new DataSet();
         }
@@ -283,6 +284,7 @@ namespace PELREREN.Lync.PortalServer
 
         DataSet SetMessageSend(MessageSendInfo model)
         {
+            if (!org.People.Any(p => p.Key == model.UserKey)) return null;
             var mail = new Mail
             {
                 Seq = ++seq, Key = model.MessageKey, SenderKey = model.UserKey, Subject = model.Subject, Body = model.BodyContent,
