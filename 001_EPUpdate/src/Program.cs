@@ -28,6 +28,8 @@ namespace EPUpdate
             string lyncMessanger = "Lync";
             string serviceMessage = "PELREREN Lync Messanger Service";
             string serviceName = "PELREREN_Lync_Service.exe";
+            Exception updateError = null;
+            Exception serviceError = null;
 
 
 
@@ -130,8 +132,9 @@ namespace EPUpdate
 
                 }
 
-                catch
+                catch (Exception ex)
                 {
+                    updateError = ex;
                 }
 
                 #endregion
@@ -141,6 +144,9 @@ namespace EPUpdate
                 //업데이트 진행
                 try
                 {
+                    // 다운로드 실패: 압축을 풀지 않고 서비스만 다시 등록한다
+                    if (updateError != null) { throw updateError; }
+
                     using (FileStream ZipToOpen = new FileStream(basePath + @"\" + updatePath + @"\" + updateFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                     using (var unzip = new ZipInputStream(ZipToOpen))
                     {
@@ -177,7 +183,7 @@ namespace EPUpdate
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    updateError = ex;
                 }
 
                 #endregion
@@ -200,8 +206,9 @@ namespace EPUpdate
                     serviceAdmin.Install(new System.Collections.Specialized.ListDictionary());
                 }
 
-                catch
+                catch (Exception ex)
                 {
+                    serviceError = ex;
                 }
                 finally
                 {
@@ -218,8 +225,9 @@ namespace EPUpdate
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (serviceError == null) { serviceError = ex; }
                 }
                 finally
                 {
@@ -233,11 +241,16 @@ namespace EPUpdate
                 try
                 {
                     Directory.Delete(basePath + @"\" + updatePath, true);
+                    if (updateError != null) { throw updateError; }
+                    if (serviceError != null) { throw serviceError; }
                     MessageBox.Show("업데이트가 완료 되었습니다." + System.Environment.NewLine + "PELREREN Lync Messager를 실행 하시면 됩니다.", "업데이트 완료", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("업데이트는 완료 되었으나 실행하지 못했습니다." + System.Environment.NewLine + "수동으로 실행 해주세요", "자동 실행문제", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    if (ex == updateError)
+                        MessageBox.Show("업데이트를 하지 못했습니다." + System.Environment.NewLine + "PELREREN Lync Messager를 다시 실행 해주세요", "업데이트 실패", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    else
+                        MessageBox.Show("업데이트는 완료 되었으나 실행하지 못했습니다." + System.Environment.NewLine + "수동으로 실행 해주세요", "자동 실행문제", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     throw ex;
                 }
                 #endregion

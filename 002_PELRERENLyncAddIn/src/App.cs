@@ -32,8 +32,10 @@ namespace PELREREN.Lync.AddIn
             if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
             {
                 Process[] pArr = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
-                for (int i = 1; i < pArr.Length; i++)
+                for (int i = 0; i < pArr.Length; i++)
                 {
+                    // 이전에 실행된 것만 종료: 지금 실행한 것이 남는다
+                    if (pArr[i].Id == Process.GetCurrentProcess().Id) { continue; }
                     pArr[i].Kill();
                     pArr[i].Close();
                 }

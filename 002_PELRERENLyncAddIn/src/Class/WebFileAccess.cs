@@ -104,12 +104,13 @@ namespace PELREREN.Lync.AddIn.Class
             try
             {
                 Directory.CreateDirectory(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger");
+                wc = new WebClient();
                 foreach (var item in AddinSetting.Setting.EPUpDateNames)
                 {
-
+                    // 받은 뒤에 바꾼다: 받지 못하면 이전 파일이 남는다
+                    byte[] data = wc.DownloadData(new Uri(AddinSetting.Setting.EPUpDateURL + item));
                     File.Delete(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + item);
-                    wc = new WebClient();
-                    wc.DownloadFile(new Uri(AddinSetting.Setting.EPUpDateURL + item), AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + item);
+                    File.WriteAllBytes(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + item, data);
                 }
             }
             catch (System.Exception ex)
@@ -148,6 +149,7 @@ namespace PELREREN.Lync.AddIn.Class
                 DownFilesInfo[(WebClient)sender].IsDownloadin = false;
                 DownFilesInfo.Remove((WebClient)sender);
                 DownFilesName.Remove((WebClient)sender);
+                if (e.Error != null) { File.Delete(fileName); throw e.Error; }
                 Process.Start(fileName);
             }
             catch (System.Exception ex)
@@ -183,6 +185,7 @@ namespace PELREREN.Lync.AddIn.Class
                 DownFilesInfo[(WebClient)sender].IsDownloadin = false;
                 DownFilesInfo.Remove((WebClient)sender);
                 DownFilesName.Remove((WebClient)sender);
+                if (e.Error != null) { File.Delete(fileName); throw e.Error; }
             }
             catch (System.Exception ex)
             {

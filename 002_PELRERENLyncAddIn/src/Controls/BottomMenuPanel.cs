@@ -83,16 +83,16 @@ namespace PELREREN.Lync.AddIn.Controls
 
         public static readonly DependencyProperty MenuItemProperty =
           DependencyProperty.Register("MenuItem", typeof(BottomMenuItemsModel), typeof(BottomMenuPanel),
-            new FrameworkPropertyMetadata(new BottomMenuItemsModel(), MenuItemChanged));
+            new FrameworkPropertyMetadata(null, MenuItemChanged));
 
         private static void BannerChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            if (e.NewValue != null)
+            BottomMenuPanel panel = (BottomMenuPanel)o;
+            if (panel.PART_BanerPanel != null)
             {
-                BottomMenuPanel panel = (BottomMenuPanel)o;
-                if (panel.PART_BanerPanel != null)
+                panel.PART_BanerPanel.Children.Clear();
+                if (e.NewValue != null)
                 {
-                    panel.PART_BanerPanel.Children.Clear();
                     panel.PART_BanerPanel.Children.Add((UIElement)e.NewValue);
                 }
             }
@@ -100,12 +100,18 @@ namespace PELREREN.Lync.AddIn.Controls
 
         private static void MenuItemChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue != null)
+            {
+                ((BottomMenuItemsModel)e.OldValue).PropertyChanged -= ((BottomMenuPanel)o).MenuItem_PropertyChanged;
+            }
+
             if (e.NewValue != null)
             {
                 BottomMenuPanel panel = (BottomMenuPanel)o;
                 BottomMenuItemsModel items = (BottomMenuItemsModel)e.NewValue;
                 if (panel.PART_RealMenuPanel != null)
                 {
+                    panel.PART_RealMenuPanel.Children.Clear();
                     foreach (UIElement item in items)
                     {
                         panel.PART_RealMenuPanel.Children.Add(item);
@@ -171,6 +177,12 @@ namespace PELREREN.Lync.AddIn.Controls
         static BottomMenuPanel()
         {
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(BottomMenuPanel), new FrameworkPropertyMetadata(typeof(BottomMenuPanel)));
+        }
+
+        public BottomMenuPanel()
+        {
+            // 패널마다 자기 메뉴 모델: 기본값으로 하나를 함께 쓰지 않는다
+            MenuItem = new BottomMenuItemsModel();
         }
 
         internal Grid PART_Extend;

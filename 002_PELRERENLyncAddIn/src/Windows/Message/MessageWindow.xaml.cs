@@ -197,12 +197,14 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 var V = MessageBox.Show(this, AddinSetting.Setting.Lang_SendClose, AddinSetting.Setting.Lang_Information, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                 if (V == MessageBoxResult.No)
                 {
-                    ThStop();
-
                     e.Cancel = true;
                 }
                 else
+                {
+                    ThStop();
+
                     App.ViewModel.MessageWindows.Remove(this);
+                }
             }
             else if (MessageModel.Files.Where(s => s.IsDownloadin == true).Count() != 0)
             {
@@ -272,7 +274,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                     Grid.SetColumnSpan(ReadFPSCR, 2);
                     WebBodyContent.Visibility = Visibility.Visible;
-                    String Body = Dset.Tables[0].Rows[0][5].ToString().Replace(Environment.NewLine, "</br>");
+                    String Body = System.Net.WebUtility.HtmlEncode(Dset.Tables[0].Rows[0][5].ToString()).Replace(Environment.NewLine, "</br>");
                     WebBodyContent.NavigateToString("<meta http-equiv='Content-Type' content='text/html;charset=UTF-8'><style type=text/css>body{font-size=14px;font-family:Malgun Gothic;}</style>" + Body);
 
                     break;
