@@ -22,7 +22,7 @@ namespace PELREREN.Lync.Tests
 
         Process StartUpdater(string work, string records)
         {
-            var start = new ProcessStartInfo("mono", Path.Combine(portal.Root, "001_EPUpdate/bin", portal.Config, "net48/EPUpdate.exe"))
+            var start = new ProcessStartInfo("mono", Path.Combine(portal.Root, "EPUpdate/bin", portal.Config, "net48/EPUpdate.exe"))
             {
                 WorkingDirectory = work, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
             };
