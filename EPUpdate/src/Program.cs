@@ -25,9 +25,9 @@ namespace EPUpdate
             string basePath = "";
             string updatePath = "UpdateData";
             string updateFileName = "UpdateFiles.zip";
-            string lyncMessanger = "Lync";
-            string serviceMessage = "PELREREN Lync Messanger Service";
-            string serviceName = "PELREREN_Lync_Service.exe";
+            string lyncProcessName = "Lync";
+            string serviceName = "PELREREN Lync Messanger Service";
+            string serviceFileName = "PELREREN_Lync_Service.exe";
             Exception updateError = null;
             Exception serviceError = null;
 
@@ -54,7 +54,7 @@ namespace EPUpdate
                 ServiceController service = null;
                 try
                 {
-                    service = new ServiceController(serviceMessage);
+                    service = new ServiceController(serviceName);
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
@@ -74,9 +74,9 @@ namespace EPUpdate
                 {
                     // 서비스 제거 프로세스
                     installer = new ServiceInstaller();
-                    System.Configuration.Install.InstallContext Context = new System.Configuration.Install.InstallContext(basePath, new string[] { "/assemblypath=" + basePath + @"\" + serviceName });
-                    installer.ServiceName = serviceMessage;
-                    installer.Context = Context;
+                    InstallContext context = new InstallContext(basePath, new string[] { "/assemblypath=" + basePath + @"\" + serviceFileName });
+                    installer.ServiceName = serviceName;
+                    installer.Context = context;
                     installer.Uninstall(null);
                 }
 
@@ -91,11 +91,11 @@ namespace EPUpdate
                 
                 #region EP Stop
                 //ep 종료
-                Process[] process = null;
+                Process[] processes = null;
                 try
                 {
-                    process = Process.GetProcessesByName(lyncMessanger);
-                    process.ToList().ForEach(s =>
+                    processes = Process.GetProcessesByName(lyncProcessName);
+                    processes.ToList().ForEach(s =>
                     {
                         s.Kill();
                         s.WaitForExit();
@@ -107,9 +107,9 @@ namespace EPUpdate
                 }
                 finally
                 {
-                    if (process != null)
+                    if (processes != null)
                     {
-                        process.ToList().ForEach(s =>
+                        processes.ToList().ForEach(s =>
                         {
                             s.Close();
                         });
@@ -147,8 +147,8 @@ namespace EPUpdate
                     // 다운로드 실패: 압축을 풀지 않고 서비스만 다시 등록한다
                     if (updateError != null) { throw updateError; }
 
-                    using (FileStream ZipToOpen = new FileStream(basePath + @"\" + updatePath + @"\" + updateFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
-                    using (var unzip = new ZipInputStream(ZipToOpen))
+                    using (FileStream zipToOpen = new FileStream(basePath + @"\" + updatePath + @"\" + updateFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    using (var unzip = new ZipInputStream(zipToOpen))
                     {
                         ZipEntry theEntry;
                         while ((theEntry = unzip.GetNextEntry()) != null)
@@ -157,7 +157,7 @@ namespace EPUpdate
                             {
                                 string fileName = Path.GetFileName(theEntry.Name);
 
-                                string directoryName = System.IO.Path.Combine(basePath, Path.GetDirectoryName(theEntry.Name));
+                                string directoryName = Path.Combine(basePath, Path.GetDirectoryName(theEntry.Name));
 
                                 string fullFileName = Path.Combine(directoryName, fileName);
 
@@ -168,7 +168,7 @@ namespace EPUpdate
                                 using (FileStream streamWriter = new FileStream(fullFileName, FileMode.Create, FileAccess.Write, FileShare.Write))
                                 {
                                     int size = 2048;
-                                    byte[] data = new byte[2048];
+                                    byte[] data = new byte[size];
                                     while ((size = unzip.Read(data, 0, data.Length)) > 0)
                                     {
                                         streamWriter.Write(data, 0, size);
@@ -191,19 +191,19 @@ namespace EPUpdate
                 #region Service Install
                 //서비스 등록
                 ServiceProcessInstaller processInstaller = null;
-                ServiceInstaller serviceAdmin = null;
+                ServiceInstaller serviceInstaller = null;
                 try
                 {
                     processInstaller = new ServiceProcessInstaller();
                     processInstaller.Account = ServiceAccount.LocalSystem;
-                    serviceAdmin = new ServiceInstaller();
-                    serviceAdmin.StartType = ServiceStartMode.Automatic;
-                    serviceAdmin.ServiceName = serviceMessage;
-                    serviceAdmin.Parent = processInstaller;
+                    serviceInstaller = new ServiceInstaller();
+                    serviceInstaller.StartType = ServiceStartMode.Automatic;
+                    serviceInstaller.ServiceName = serviceName;
+                    serviceInstaller.Parent = processInstaller;
 
-                    InstallContext Context = new System.Configuration.Install.InstallContext(basePath, new string[] { "/assemblypath=" + basePath + @"\" + serviceName });
-                    serviceAdmin.Context = Context;
-                    serviceAdmin.Install(new System.Collections.Specialized.ListDictionary());
+                    InstallContext context = new InstallContext(basePath, new string[] { "/assemblypath=" + basePath + @"\" + serviceFileName });
+                    serviceInstaller.Context = context;
+                    serviceInstaller.Install(new System.Collections.Specialized.ListDictionary());
                 }
 
                 catch (Exception ex)
@@ -212,7 +212,7 @@ namespace EPUpdate
                 }
                 finally
                 {
-                    if (serviceAdmin != null) { serviceAdmin.Dispose(); }
+                    if (serviceInstaller != null) { serviceInstaller.Dispose(); }
                     if (processInstaller != null) { processInstaller.Dispose(); }
                 }
                 #endregion
@@ -221,7 +221,7 @@ namespace EPUpdate
                 // 서비스 시작
                 try
                 {
-                    service = new ServiceController(serviceMessage);
+                    service = new ServiceController(serviceName);
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running);
                 }
@@ -265,14 +265,13 @@ namespace EPUpdate
 
         private static string GetErrorMessage(Exception ex)
         {
-            PropertyInfo[] pi = ex.GetBaseException().GetType().GetProperties();
+            PropertyInfo[] properties = ex.GetBaseException().GetType().GetProperties();
             StringBuilder sbException = new StringBuilder();
-            foreach (PropertyInfo info in pi)
+            foreach (PropertyInfo info in properties)
             {
-                object obj2 = new object();
-                obj2 = info.GetValue(ex.GetBaseException(), null);
-                obj2 = obj2 == null ? "" : obj2.ToString();
-                sbException.AppendLine(info.Name + " : " + obj2);
+                object value = info.GetValue(ex.GetBaseException(), null);
+                value = value == null ? "" : value.ToString();
+                sbException.AppendLine(info.Name + " : " + value);
             }
             return sbException.ToString();
 
