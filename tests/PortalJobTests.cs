@@ -20,7 +20,7 @@ namespace PELREREN.Lync.Tests
             this.portal = portal;
         }
 
-        static DataSet Call<T>(string method, T model) => WebAccess.GetDate(PortalFixture.Api + method, model);
+        static DataSet Call<T>(string method, T model) => WebAccess.GetData(PortalFixture.Api + method, model);
 
         static string[] Column(DataTable table, int index) => table.Rows.Cast<DataRow>().Select(r => r[index].ToString()).ToArray();
 

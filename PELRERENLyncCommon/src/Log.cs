@@ -25,7 +25,7 @@ namespace PELREREN.Lync.Common
                 log.SelfSip = model == null ? log.SelfSip : model.SelfSip;
                 log.Version = model == null ? log.Version : model.Version;
                 log.ErrorMent = ex.ToString();
-                WebAccess.GetDate<IBaseModel>(LogUrl + "SetLog", log);
+                WebAccess.GetData<IBaseModel>(LogUrl + "SetLog", log);
             }
             catch
             {

@@ -19,7 +19,7 @@ namespace PELREREN.Lync.Common
         /// <param name="url">서비스 URL + 메소드 이름</param>
         /// <param name="model">보낼 모델</param>
         /// <returns>응답 DataSet, 응답이 없으면 null</returns>
-        public static DataSet GetDate<T>(string url, T model)
+        public static DataSet GetData<T>(string url, T model)
         {
             using (WebClient client = new WebClient())
             {

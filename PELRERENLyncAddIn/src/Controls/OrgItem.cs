@@ -789,7 +789,7 @@ namespace PELREREN.Lync.AddIn.Controls
 
         private void SetIM(List<string> sips)
         {
-            DataSet TempContactList = WebAccess.GetDate<List<string>>(AddinSetting.Setting.WebServiceURL + "GetDeptUser", sips);
+            DataSet TempContactList = WebAccess.GetData<List<string>>(AddinSetting.Setting.WebServiceURL + "GetDeptUser", sips);
 
             Microsoft.Lync.Model.Conversation.Conversation Conversation = null;
 

@@ -94,7 +94,7 @@ namespace PELREREN.Lync.AddIn.Controls
 
             // A null DataSet adds nothing. Otherwise both tables go under the same parent, with
             // the first table's rows ahead of the second's.
-            DataSet ds = WebAccess.GetDate<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetOrg" , pItem.Model);
+            DataSet ds = WebAccess.GetData<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetOrg" , pItem.Model);
             if (ds != null)
             {
                 SetItem(ds.Tables[0], IsSearch, pItem);
@@ -106,7 +106,7 @@ namespace PELREREN.Lync.AddIn.Controls
         {
             ((IBaseModel)searchInfo).SelfSip = AddinSetting.LogModel.SelfSip;
             ((IBaseModel)searchInfo).Version = AddinSetting.LogModel.Version;
-            DataSet ds = WebAccess.GetDate<SearchInfo>(AddinSetting.Setting.WebServiceURL + "GetSearch", searchInfo);
+            DataSet ds = WebAccess.GetData<SearchInfo>(AddinSetting.Setting.WebServiceURL + "GetSearch", searchInfo);
                 
             if (ds!= null)
             {

@@ -51,7 +51,7 @@ namespace PELREREN.Lync.AddIn.Windows
             DataSet ds = null;
             try
             {
-                ds = WebAccess.GetDate<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetLogin", Root.Model);
+                ds = WebAccess.GetData<OrgItemModel>(AddinSetting.Setting.WebServiceURL + "GetLogin", Root.Model);
             }
             catch (Exception ex)
             {

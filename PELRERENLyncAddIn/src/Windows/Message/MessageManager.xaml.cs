@@ -87,7 +87,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             ViewModel.Model.UserKey = App.ViewModel.RootItem.Model.UserKey;
             ((IBaseModel)ViewModel.Model).SelfSip = LogModel.SelfSip;
             ((IBaseModel)ViewModel.Model).Version = LogModel.Version;
-            DataSet TempData = WebAccess.GetDate<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBox", ViewModel.Model);
+            DataSet TempData = WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBox", ViewModel.Model);
             List<MessageBoxViewModel> temp = new List<MessageBoxViewModel>();
             foreach (DataRow row in TempData.Tables[0].Rows)
             {
@@ -201,7 +201,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                 ((IBaseModel)ListData).SelfSip = LogModel.SelfSip;
                 ((IBaseModel)ListData).Version = LogModel.Version;
-                DataSet tempData = WebAccess.GetDate<MessageLIstInfo>(Setting.WebServiceURL + "GetMessageList", ListData);
+                DataSet tempData = WebAccess.GetData<MessageLIstInfo>(Setting.WebServiceURL + "GetMessageList", ListData);
 
                 // Table 1 holds a single value, the page count. Table 0 holds the message rows. An
                 // optional table 2 pairs a message key with one recipient name.
@@ -332,7 +332,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
             ((IBaseModel)TempViewModel.Model).SelfSip = LogModel.SelfSip;
             ((IBaseModel)TempViewModel.Model).Version = LogModel.Version;
-            WebAccess.GetDate<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxDel", TempViewModel.Model);
+            WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxDel", TempViewModel.Model);
         }
         #endregion
 
@@ -350,7 +350,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             item.BoxType = 0;
             ((IBaseModel)item).SelfSip = LogModel.SelfSip;
             ((IBaseModel)item).Version = LogModel.Version;
-            WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", new List<MessageLIstItemInfo> { item });
+            WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", new List<MessageLIstItemInfo> { item });
             GetMessageList();
         }
         #endregion
@@ -368,7 +368,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                 ((IBaseModel)TempViewModel.Model).SelfSip = LogModel.SelfSip;
                 ((IBaseModel)TempViewModel.Model).Version = LogModel.Version;
-                DataSet TempData = WebAccess.GetDate<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageClean", TempViewModel.Model);
+                DataSet TempData = WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageClean", TempViewModel.Model);
                 // The clean counts as successful only when the service returns at least one table.
                 if (TempData.Tables.Count > 0)
                 {
@@ -450,11 +450,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
             if (isNew)
             {
-                WebAccess.GetDate<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxAdd", TempViewModel.Model);
+                WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxAdd", TempViewModel.Model);
             }
             else
             {
-                WebAccess.GetDate<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxUpdate", TempViewModel.Model);
+                WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxUpdate", TempViewModel.Model);
             }
             TempViewModel.EditBoxCleanVisibility = Visibility.Collapsed;
         }
@@ -969,7 +969,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                         ((IBaseModel)s).SelfSip = LogModel.SelfSip;
                         ((IBaseModel)s).Version = LogModel.Version;
                     });
-                    WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageDelete", TempItemInfo);
+                    WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageDelete", TempItemInfo);
                 }
                 else
                 {
@@ -981,11 +981,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     });
                     if (ViewModelOld.Model.BoxType == 5)
                     {
-                        WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", TempItemInfo);
+                        WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", TempItemInfo);
                     }
                     else
                     {
-                        WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageMove", TempItemInfo);
+                        WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageMove", TempItemInfo);
                     }
                 }
             }
@@ -1042,7 +1042,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                 if (result == MessageBoxResult.Yes)
                 {
-                    WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageDelete", SelectedItems);
+                    WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageDelete", SelectedItems);
                     GetMessageList();
                 }
             }
@@ -1068,7 +1068,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     SelectedItems.Add(temp);
                 }
 
-                WebAccess.GetDate<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", SelectedItems);
+                WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", SelectedItems);
                 GetMessageList();
             }
         }

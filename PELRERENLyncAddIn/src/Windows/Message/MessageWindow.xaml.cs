@@ -53,7 +53,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             MessageModel.UserKey = App.ViewModel.RootItem.Model.UserKey;
             MessageModel.MessageKey = MessageKey;
             MessageModel.BoxKey = BoxKey;
-            GetDate();
+            GetData();
         }
 
         public MessageWindow(string MessageKey, string BoxKey, ReturnMessageType Gubun)
@@ -68,7 +68,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             MessageModel.MessageKey = MessageKey;
             MessageModel.BoxKey = BoxKey;
             MessageModel.ReturnType = Gubun;
-            GetDate();
+            GetData();
         }
 
         private void ControlInit()
@@ -222,12 +222,12 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             catch { }
         }
 
-        public void GetDate()
+        public void GetData()
         {
             MessageModel.SelfSip = AddinSetting.LogModel.SelfSip;
             MessageModel.Version = AddinSetting.LogModel.Version;
 
-            DataSet Dset = WebAccess.GetDate(AddinSetting.Setting.WebServiceURL + "GetMessage", MessageModel);
+            DataSet Dset = WebAccess.GetData(AddinSetting.Setting.WebServiceURL + "GetMessage", MessageModel);
 
             MessageModel.MessageKey = Dset.Tables[0].Rows[0][0].ToString();
             MessageModel.UserKey = Dset.Tables[0].Rows[0][1].ToString();
@@ -441,7 +441,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     if (Sip[i] == "" || Sip[i].Length < 2)
                         continue;
 
-                    DataSet ds = WebAccess.GetDate(AddinSetting.Setting.WebServiceURL + "GetAutoCoplate", new MessageRecipientInfo()
+                    DataSet ds = WebAccess.GetData(AddinSetting.Setting.WebServiceURL + "GetAutoCoplate", new MessageRecipientInfo()
                                    {
                                        UserSip = Sip[i],
                                        Lang = App.ViewModel.RootItem.Model.Lang,
@@ -643,7 +643,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 MessageModel.MessageKey = Keys[0];
                 MessageModel.SelfSip = AddinSetting.LogModel.SelfSip;
                 MessageModel.Version = AddinSetting.LogModel.Version;
-                WebAccess.GetDate<MessageSendInfo>(AddinSetting.Setting.WebServiceURL + "SetMessageSend", MessageModel);
+                WebAccess.GetData<MessageSendInfo>(AddinSetting.Setting.WebServiceURL + "SetMessageSend", MessageModel);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     IsRun = false;
@@ -706,7 +706,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             {
                 hsd.SelfSip = AddinSetting.LogModel.SelfSip;
                 hsd.Version = AddinSetting.LogModel.Version;
-                WebAccess.GetDate<List<MessageLIstItemInfo>>(AddinSetting.Setting.WebServiceURL + "SetMessageDelete", new List<MessageLIstItemInfo>() { hsd });
+                WebAccess.GetData<List<MessageLIstItemInfo>>(AddinSetting.Setting.WebServiceURL + "SetMessageDelete", new List<MessageLIstItemInfo>() { hsd });
 
                 this.Close();
             }
