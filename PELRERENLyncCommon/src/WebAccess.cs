@@ -40,10 +40,10 @@ namespace PELREREN.Lync.Common
         /// <param name="files">첨부파일</param>
         /// <param name="model">작성 중인 쪽지</param>
         /// <param name="uploadUrl">파일 업로드 URL</param>
-        /// <param name="countServiceUrl">공통 서비스 URL (uploadUrl이 상대 경로일 때의 기준)</param>
+        /// <param name="commonServiceUrl">공통 서비스 URL (uploadUrl이 상대 경로일 때의 기준)</param>
         /// <param name="userKey">사용자 키</param>
         /// <returns>"쪽지키;파일키;..." (올린 파일 순서), 실패하면 ""</returns>
-        public static string SaveMessageFile(List<MessageFileInfo> files, MessageSendInfo model, string uploadUrl, string countServiceUrl, string userKey)
+        public static string SaveMessageFile(List<MessageFileInfo> files, MessageSendInfo model, string uploadUrl, string commonServiceUrl, string userKey)
         {
             try
             {
@@ -63,7 +63,7 @@ namespace PELREREN.Lync.Common
                 heads.ForEach(s => total += s.Length);
                 total += tail.Length;
 
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(countServiceUrl), uploadUrl));
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(commonServiceUrl), uploadUrl));
                 request.Method = "POST";
                 request.ContentType = "multipart/form-data; boundary=" + boundary;
                 request.ContentLength = total;

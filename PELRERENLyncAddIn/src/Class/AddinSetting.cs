@@ -117,29 +117,29 @@ namespace PELREREN.Lync.AddIn.Class
             Lang_OpenError = "파일을 다른 프로그램에서 사용 하고 있어 연결할 수 없습니다.";
         }
 
-        private string countServiceURL = "http://portal.example/";
+        private string commonServiceURL = "http://portal.example/";
         /// <summary>
         /// 공통 서비스 URL
         /// </summary>
-        public string CountServiceURL { get { return countServiceURL; } }
+        public string CommonServiceURL { get { return commonServiceURL; } }
 
         private string webServiceURL = "lyncaddin/Api/";
         /// <summary>
         /// 웹 서비스 전체 URL
         /// </summary>
-        public string WebServiceURL { get { return CountServiceURL + webServiceURL; } }
+        public string WebServiceURL { get { return CommonServiceURL + webServiceURL; } }
 
         private string webServiceFileUploadURL = "lyncaddin/FileUpload/";
         /// <summary>
         /// 파일 업로드 전체 URL
         /// </summary>
-        public string WebServiceFileUploadURL { get { return CountServiceURL + webServiceFileUploadURL; } }
+        public string WebServiceFileUploadURL { get { return CommonServiceURL + webServiceFileUploadURL; } }
 
         private string fileURL = "lyncaddin/Message/";
         /// <summary>
         /// 쪽지 파일 전체 URL
         /// </summary>
-        public string FileURL { get { return CountServiceURL + fileURL; } }
+        public string FileURL { get { return CommonServiceURL + fileURL; } }
 
         /// <summary>
         /// 첨부 파일 다운로드 폴더 
@@ -178,13 +178,13 @@ namespace PELREREN.Lync.AddIn.Class
         public string EPUpDateName { get { return ePUpDateName; } }
 
 
-        public string EPUpDateURL { get { return CountServiceURL + installURL; } }
+        public string EPUpDateURL { get { return CommonServiceURL + installURL; } }
 
-        private string strFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+        private string userFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
         /// <summary>
         /// User Folder
         /// </summary>
-        public string StrFolder { get { return strFolder; } }
+        public string UserFolder { get { return userFolder; } }
 
 
         public string ApprovalCount { get; set; }

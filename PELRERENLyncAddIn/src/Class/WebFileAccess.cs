@@ -103,14 +103,14 @@ namespace PELREREN.Lync.AddIn.Class
             WebClient wc = null;
             try
             {
-                Directory.CreateDirectory(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger");
+                Directory.CreateDirectory(AddinSetting.Setting.UserFolder + @"\PELREREN\PELREREN Lync Messenger");
                 wc = new WebClient();
                 foreach (var item in AddinSetting.Setting.EPUpDateNames)
                 {
                     // 받은 뒤에 바꾼다: 받지 못하면 이전 파일이 남는다
                     byte[] data = wc.DownloadData(new Uri(AddinSetting.Setting.EPUpDateURL + item));
-                    File.Delete(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + item);
-                    File.WriteAllBytes(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + item, data);
+                    File.Delete(AddinSetting.Setting.UserFolder + @"\PELREREN\PELREREN Lync Messenger\" + item);
+                    File.WriteAllBytes(AddinSetting.Setting.UserFolder + @"\PELREREN\PELREREN Lync Messenger\" + item, data);
                 }
             }
             catch (System.Exception ex)

@@ -807,7 +807,7 @@ namespace PELREREN.Lync.AddIn.Controls
                         Conversation = App.ViewModel.Lync.ConversationManager.AddConversation();
                     }
 
-                    Conversation.AddParticipant(App.ViewModel.GetContant(Dr[0].ToString()));
+                    Conversation.AddParticipant(App.ViewModel.GetContact(Dr[0].ToString()));
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace PELREREN.Lync.AddIn.Controls
                 App.ViewModel.SetOrg = SetOrg;
                 App.ViewModel.SetItem = SetItem;
                 OrgCMain.ItemsSource = App.ViewModel.RootItem.Child;
-                SearchMain.ItemsSource = App.ViewModel.SerarchItem.Child;
+                SearchMain.ItemsSource = App.ViewModel.SearchItem.Child;
 
                 // Both lists send expand clicks to the same handler; the item's IsSearch flag
                 // decides which flat list gets the children.
@@ -59,7 +59,7 @@ namespace PELREREN.Lync.AddIn.Controls
         {
             // Old results are cleared on every change, even when the text drops back to one
             // character.
-            App.ViewModel.SerarchItem.ClearChild();
+            App.ViewModel.SearchItem.ClearChild();
             App.ViewModel.SearchAllItem.Clear();
 
             // Empty or one-character text shows the org tree without calling the service; a search
@@ -73,7 +73,7 @@ namespace PELREREN.Lync.AddIn.Controls
             {
                 this.OrgCMain.Visibility = Visibility.Collapsed;
                 this.SearchMain.Visibility = Visibility.Visible;
-                SearchInfo searchModel = new SearchInfo() { SearchText = SearchTextBox.Text, Lang = App.ViewModel.SerarchItem.Model.Lang };
+                SearchInfo searchModel = new SearchInfo() { SearchText = SearchTextBox.Text, Lang = App.ViewModel.SearchItem.Model.Lang };
                 SetSearch(searchModel);
             }
         }
@@ -110,8 +110,8 @@ namespace PELREREN.Lync.AddIn.Controls
                 
             if (ds!= null)
             {
-                SetItem(ds.Tables[0], App.ViewModel.SerarchItem.IsSearch, App.ViewModel.SerarchItem);
-                SetItem(ds.Tables[1], App.ViewModel.SerarchItem.IsSearch, App.ViewModel.SerarchItem);
+                SetItem(ds.Tables[0], App.ViewModel.SearchItem.IsSearch, App.ViewModel.SearchItem);
+                SetItem(ds.Tables[1], App.ViewModel.SearchItem.IsSearch, App.ViewModel.SearchItem);
             }
         }
 

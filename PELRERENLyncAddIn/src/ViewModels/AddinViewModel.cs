@@ -107,7 +107,7 @@ namespace PELREREN.Lync.AddIn.ViewModels
         /// <summary>
         /// 검색 결과 최상위
         /// </summary>
-        public OrgItemViewModel SerarchItem { get; } = new OrgItemViewModel() { Model = new OrgItemModel() { Deptcode = "TOP" }, IsDept = true, IsSearch = true, IsExtend = true };
+        public OrgItemViewModel SearchItem { get; } = new OrgItemViewModel() { Model = new OrgItemModel() { Deptcode = "TOP" }, IsDept = true, IsSearch = true, IsExtend = true };
 
         /// <summary>
         /// 조직도 전체 아이템
@@ -122,7 +122,7 @@ namespace PELREREN.Lync.AddIn.ViewModels
         /// <summary>
         /// Lync 대화 상대
         /// </summary>
-        public Contact GetContant(string sip)
+        public Contact GetContact(string sip)
         {
             return Lync.ContactManager.GetContactByUri(sip);
         }

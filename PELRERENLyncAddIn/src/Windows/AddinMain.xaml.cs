@@ -68,13 +68,13 @@ namespace PELREREN.Lync.AddIn.Windows
             Root.Model.UserKey = row["key"].ToString();
             Root.Model.Displayname = row["displayname"].ToString();
             Root.Model.Lang = row["lang"].ToString();
-            App.ViewModel.SerarchItem.Model.Lang = Root.Model.Lang;
+            App.ViewModel.SearchItem.Model.Lang = Root.Model.Lang;
             AddinSetting.LogModel.SelfSip = Root.Model.Sip;
 
             if (new Version(row["version"].ToString()) > new Version(AddinSetting.LogModel.Version))
             {
                 WebFileAccess.UpdateFileDown();
-                Process.Start(AddinSetting.Setting.StrFolder + @"\PELREREN\PELREREN Lync Messenger\" + AddinSetting.Setting.EPUpDateName);
+                Process.Start(AddinSetting.Setting.UserFolder + @"\PELREREN\PELREREN Lync Messenger\" + AddinSetting.Setting.EPUpDateName);
                 Environment.Exit(0);
             }
 
@@ -88,7 +88,7 @@ namespace PELREREN.Lync.AddIn.Windows
         {
             App.ViewModel.SearchInit();
             App.ViewModel.RootItem.ClearChild();
-            App.ViewModel.SerarchItem.ClearChild();
+            App.ViewModel.SearchItem.ClearChild();
             App.ViewModel.OrgAllItem.Clear();
             App.ViewModel.SearchAllItem.Clear();
         }

@@ -623,7 +623,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             try
             {
                 //파일전송
-                String FilesKey = WebAccess.SaveMessageFile(MessageModel.Files, MessageModel, AddinSetting.Setting.WebServiceFileUploadURL, AddinSetting.Setting.CountServiceURL, App.ViewModel.RootItem.Model.UserKey);
+                String FilesKey = WebAccess.SaveMessageFile(MessageModel.Files, MessageModel, AddinSetting.Setting.WebServiceFileUploadURL, AddinSetting.Setting.CommonServiceURL, App.ViewModel.RootItem.Model.UserKey);
 
                 if (FilesKey == "")
                     throw new Exception("File Send Error");
