@@ -73,21 +73,21 @@ namespace PELREREN.Lync.AddIn.Controls
             set { SetValue(ViewModelProperty, value); }
         }
 
-        public static readonly new DependencyProperty ContentTemplateProperty =
+        public static readonly DependencyProperty ContentTemplateProperty =
              DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentViewBoxItem),
                new FrameworkPropertyMetadata(null));
 
-        public new DataTemplate ContentTemplate
+        public DataTemplate ContentTemplate
         {
             get { return (DataTemplate)GetValue(ContentTemplateProperty); }
             set { SetValue(ContentTemplateProperty, value); }
         }
 
-        public static new readonly DependencyProperty ContentTemplateSelectorProperty =
+        public static readonly DependencyProperty ContentTemplateSelectorProperty =
           DependencyProperty.Register("ContentTemplateSelector", typeof(DataTemplateSelector), typeof(ContentViewBoxItem),
             new FrameworkPropertyMetadata(null));
 
-        public new DataTemplateSelector ContentTemplateSelector
+        public DataTemplateSelector ContentTemplateSelector
         {
             get { return (DataTemplateSelector)GetValue(ContentTemplateSelectorProperty); }
             set { SetValue(ContentTemplateSelectorProperty, value); }

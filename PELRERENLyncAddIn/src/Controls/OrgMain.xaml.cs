@@ -89,8 +89,8 @@ namespace PELREREN.Lync.AddIn.Controls
         /// <param name="pItem">상위조직</param>
         public void SetOrg(bool IsSearch, OrgItemViewModel pItem)
         {
-            ((IBaseModel)pItem.Model).SelfSip = AddinSetting.LogModel.SelfSip;
-            ((IBaseModel)pItem.Model).Version = AddinSetting.LogModel.Version;
+            pItem.Model.SelfSip = AddinSetting.LogModel.SelfSip;
+            pItem.Model.Version = AddinSetting.LogModel.Version;
 
             // A null DataSet adds nothing. Otherwise both tables go under the same parent, with
             // the first table's rows ahead of the second's.
@@ -104,8 +104,8 @@ namespace PELREREN.Lync.AddIn.Controls
 
         public void SetSearch(SearchInfo searchInfo)
         {
-            ((IBaseModel)searchInfo).SelfSip = AddinSetting.LogModel.SelfSip;
-            ((IBaseModel)searchInfo).Version = AddinSetting.LogModel.Version;
+            searchInfo.SelfSip = AddinSetting.LogModel.SelfSip;
+            searchInfo.Version = AddinSetting.LogModel.Version;
             DataSet ds = WebAccess.GetData<SearchInfo>(AddinSetting.Setting.WebServiceURL + "GetSearch", searchInfo);
                 
             if (ds!= null)

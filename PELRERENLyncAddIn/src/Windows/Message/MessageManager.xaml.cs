@@ -85,8 +85,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             ViewModel.Model = new MessageBoxInfo();
             ViewModel.Model.Lang = App.ViewModel.RootItem.Model.Lang;
             ViewModel.Model.UserKey = App.ViewModel.RootItem.Model.UserKey;
-            ((IBaseModel)ViewModel.Model).SelfSip = LogModel.SelfSip;
-            ((IBaseModel)ViewModel.Model).Version = LogModel.Version;
+            ViewModel.Model.SelfSip = LogModel.SelfSip;
+            ViewModel.Model.Version = LogModel.Version;
             DataSet TempData = WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBox", ViewModel.Model);
             List<MessageBoxViewModel> temp = new List<MessageBoxViewModel>();
             foreach (DataRow row in TempData.Tables[0].Rows)
@@ -199,8 +199,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 // A checked Unread box asks for unread messages only.
                 ListData.UnRead = UnReadCh.IsChecked == true;
 
-                ((IBaseModel)ListData).SelfSip = LogModel.SelfSip;
-                ((IBaseModel)ListData).Version = LogModel.Version;
+                ListData.SelfSip = LogModel.SelfSip;
+                ListData.Version = LogModel.Version;
                 DataSet tempData = WebAccess.GetData<MessageLIstInfo>(Setting.WebServiceURL + "GetMessageList", ListData);
 
                 // Table 1 holds a single value, the page count. Table 0 holds the message rows. An
@@ -285,7 +285,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             // BoxChangeSave adds it and BoxChangeCanel removes it.
             temp.Model.BoxKey = Setting.TimeKey;
             temp.Model.BoxPKey = TempViewModel.Model.BoxKey;
-            if (Convert.ToInt32(TempViewModel.Model.BoxType) < 5)
+            if (TempViewModel.Model.BoxType < 5)
             {
                 // A sub-box of a built-in box gets the parent type plus 5, for example 1 becomes
                 // 6. A sub-box of a custom box copies the parent type. Either way the value modulo
@@ -330,8 +330,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             TempViewModel.Model.Name = "";
             BoxChangeCanel(TempViewModel);
 
-            ((IBaseModel)TempViewModel.Model).SelfSip = LogModel.SelfSip;
-            ((IBaseModel)TempViewModel.Model).Version = LogModel.Version;
+            TempViewModel.Model.SelfSip = LogModel.SelfSip;
+            TempViewModel.Model.Version = LogModel.Version;
             WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBoxDel", TempViewModel.Model);
         }
         #endregion
@@ -348,8 +348,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             // The restore request sends a single item with only the user key and BoxType 0 set, no
             // message key.
             item.BoxType = 0;
-            ((IBaseModel)item).SelfSip = LogModel.SelfSip;
-            ((IBaseModel)item).Version = LogModel.Version;
+            item.SelfSip = LogModel.SelfSip;
+            item.Version = LogModel.Version;
             WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", new List<MessageLIstItemInfo> { item });
             GetMessageList();
         }
@@ -366,8 +366,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             {
                 MessageBoxViewModel TempViewModel = (sender as MenuItem).DataContext as MessageBoxViewModel;
 
-                ((IBaseModel)TempViewModel.Model).SelfSip = LogModel.SelfSip;
-                ((IBaseModel)TempViewModel.Model).Version = LogModel.Version;
+                TempViewModel.Model.SelfSip = LogModel.SelfSip;
+                TempViewModel.Model.Version = LogModel.Version;
                 DataSet TempData = WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageClean", TempViewModel.Model);
                 // The clean counts as successful only when the service returns at least one table.
                 if (TempData.Tables.Count > 0)
@@ -445,8 +445,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             Boolean isNew = (TempViewModel.Model.Name == "");
 
             TempViewModel.Model.Name = newName;
-            ((IBaseModel)TempViewModel.Model).SelfSip = LogModel.SelfSip;
-            ((IBaseModel)TempViewModel.Model).Version = LogModel.Version;
+            TempViewModel.Model.SelfSip = LogModel.SelfSip;
+            TempViewModel.Model.Version = LogModel.Version;
 
             if (isNew)
             {
@@ -479,7 +479,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 {
                     ParentView.ExtendButtonVisibility = Visibility.Hidden;
                     ParentView.IsExtend = false;
-                    if (Convert.ToInt32(ParentView.Model.BoxType) > 5)
+                    if (ParentView.Model.BoxType > 5)
                     {
                         ParentView.BoxDel = true;
                     }
@@ -966,8 +966,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 {
                     TempItemInfo.ForEach(s =>
                     {
-                        ((IBaseModel)s).SelfSip = LogModel.SelfSip;
-                        ((IBaseModel)s).Version = LogModel.Version;
+                        s.SelfSip = LogModel.SelfSip;
+                        s.Version = LogModel.Version;
                     });
                     WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageDelete", TempItemInfo);
                 }
@@ -975,8 +975,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 {
                     TempItemInfo.ForEach(s =>
                     {
-                        ((IBaseModel)s).SelfSip = LogModel.SelfSip;
-                        ((IBaseModel)s).Version = LogModel.Version;
+                        s.SelfSip = LogModel.SelfSip;
+                        s.Version = LogModel.Version;
                         s.TargetBox = ViewModelNew.Model.BoxKey;
                     });
                     if (ViewModelOld.Model.BoxType == 5)
@@ -1027,8 +1027,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 for (int i = 0; i < MessageListGrid.SelectedItems.Count; i++)
                 {
                     MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
-                    ((IBaseModel)temp).SelfSip = LogModel.SelfSip;
-                    ((IBaseModel)temp).Version = LogModel.Version;
+                    temp.SelfSip = LogModel.SelfSip;
+                    temp.Version = LogModel.Version;
                     SelectedItems.Add(temp);
                 }
 
@@ -1063,8 +1063,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 for (int i = 0; i < MessageListGrid.SelectedItems.Count; i++)
                 {
                     MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
-                    ((IBaseModel)temp).SelfSip = LogModel.SelfSip;
-                    ((IBaseModel)temp).Version = LogModel.Version;
+                    temp.SelfSip = LogModel.SelfSip;
+                    temp.Version = LogModel.Version;
                     SelectedItems.Add(temp);
                 }
 
