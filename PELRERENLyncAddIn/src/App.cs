@@ -9,9 +9,6 @@ using System.Configuration;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
-using PELREREN.Lync.AddIn.Windows;
-using PELREREN.Lync.AddIn.Class;
-using PELREREN.Lync.Common;
 using System.Diagnostics;
 
 namespace PELREREN.Lync.AddIn
@@ -21,7 +18,7 @@ namespace PELREREN.Lync.AddIn
     /// </summary>
     public partial class App : Application
     {
-        Thread IsViewOrgTh;
+        Thread viewOrgThread;
 
         /// <summary>
         /// OnStartup
@@ -31,18 +28,18 @@ namespace PELREREN.Lync.AddIn
         {
             if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length > 1)
             {
-                Process[] pArr = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
-                for (int i = 0; i < pArr.Length; i++)
+                Process[] processes = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
+                for (int i = 0; i < processes.Length; i++)
                 {
                     // 이전에 실행된 것만 종료: 지금 실행한 것이 남는다
-                    if (pArr[i].Id == Process.GetCurrentProcess().Id) { continue; }
-                    pArr[i].Kill();
-                    pArr[i].Close();
+                    if (processes[i].Id == Process.GetCurrentProcess().Id) { continue; }
+                    processes[i].Kill();
+                    processes[i].Close();
                 }
             }
 
             NativeAPI.RunLync();
-            NativeAPI.LyncProcess.Exited += new EventHandler(p_Exited);
+            NativeAPI.LyncProcess.Exited += new EventHandler(LyncProcess_Exited);
             Log.LogUrl = AddinSetting.Setting.WebServiceURL;
             if (AddIn.Properties.Settings.Default.DownPath == "")
                 AddIn.Properties.Settings.Default.DownPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
@@ -62,7 +59,7 @@ namespace PELREREN.Lync.AddIn
             base.OnStartup(e);
         }
 
-        private void p_Exited(object sender, EventArgs e)
+        private void LyncProcess_Exited(object sender, EventArgs e)
         {
             Environment.Exit(0);
         }
@@ -81,15 +78,15 @@ namespace PELREREN.Lync.AddIn
             try
             {
                 Current.MainWindow = new AddinMain();
-                AddinButton adButoon = new AddinButton();
+                AddinButton addinButton = new AddinButton();
 
-                IntPtr LyncHandle = new WindowInteropHelper(Current.MainWindow).EnsureHandle();
-                IntPtr ButtonHandle = new WindowInteropHelper(adButoon).EnsureHandle();
-                while (!NativeAPI.AddinLync(LyncHandle, ButtonHandle))
+                IntPtr mainHandle = new WindowInteropHelper(Current.MainWindow).EnsureHandle();
+                IntPtr buttonHandle = new WindowInteropHelper(addinButton).EnsureHandle();
+                while (!NativeAPI.AddinLync(mainHandle, buttonHandle))
                 {
                     Thread.Sleep(500);
                 }
-                adButoon.SetIsSkype(NativeAPI.Setting.IsSkype);
+                addinButton.SetIsSkype(NativeAPI.Setting.IsSkype);
                 NativeAPI.ButtonClickCallback = new Action<int>(ButtonClickCallback);
             }
             catch (System.Exception ex)
@@ -144,7 +141,7 @@ namespace PELREREN.Lync.AddIn
                     if (!AddinSetting.Setting.IsRun)
                     {
                         AddinSetting.Setting.IsRun = true;
-                        IsViewOrg();
+                        ViewOrHideOrg();
                     }
                     break;
                 case ClientState.SignedOut:
@@ -152,28 +149,28 @@ namespace PELREREN.Lync.AddIn
                     if (AddinSetting.Setting.IsRun)
                     {
                         AddinSetting.Setting.IsRun = false;
-                        IsViewOrg();
+                        ViewOrHideOrg();
                     }
                     break;
             }
         }
 
-        private void IsViewOrg()
+        private void ViewOrHideOrg()
         {
-            if (IsViewOrgTh != null)
-                IsViewOrgTh.Abort();
+            if (viewOrgThread != null)
+                viewOrgThread.Abort();
 
             if (AddinSetting.Setting.IsRun)
             {
-                this.IsViewOrgTh = new Thread(ViewOrg);
-                IsViewOrgTh.IsBackground = true;
+                this.viewOrgThread = new Thread(ViewOrg);
+                viewOrgThread.IsBackground = true;
             }
             else
             {
-                this.IsViewOrgTh = new Thread(HideOrg);
-                IsViewOrgTh.IsBackground = true;
+                this.viewOrgThread = new Thread(HideOrg);
+                viewOrgThread.IsBackground = true;
             }
-            IsViewOrgTh.Start();
+            viewOrgThread.Start();
 
         }
 
