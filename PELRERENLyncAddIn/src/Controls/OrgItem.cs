@@ -34,14 +34,14 @@ namespace PELREREN.Lync.AddIn.Controls
         /// One timer serves all items. Its 300 ms interval is the window in which a second press
         /// counts as a double-click.
         /// </summary>
-        private static System.Timers.Timer tm;
+        private static System.Timers.Timer DoubleClickTimer;
 
         /// <summary>
-        /// Slot 0 holds the item of the first press and slot 1 the item of the next. tm_Elapsed
-        /// compares them and empties both. Being static, the pair is shared by every item in the
-        /// chart.
+        /// Slot 0 holds the item of the first press and slot 1 the item of the next.
+        /// DoubleClickTimer_Elapsed compares them and empties both. Being static, the pair is shared
+        /// by every item in the chart.
         /// </summary>
-        private static OrgItem[] IsDDCheck = new OrgItem[2];
+        private static OrgItem[] DoubleClickItems = new OrgItem[2];
 
         // CheckedBox
         private CheckBox PART_CheckedBox;
@@ -111,14 +111,14 @@ namespace PELREREN.Lync.AddIn.Controls
         /// </summary>
         private static void IsExtendChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            OrgItem TempItem = (OrgItem)o;
+            OrgItem item = (OrgItem)o;
 
             // Every change of IsExtend raises the bubbling Extend or Collapse event, so ancestors
             // can react.
             if ((bool)e.NewValue)
-                TempItem.RaiseEvent(new RoutedEventArgs(OrgItem.ExtendEvent));
+                item.RaiseEvent(new RoutedEventArgs(OrgItem.ExtendEvent));
             else
-                TempItem.RaiseEvent(new RoutedEventArgs(OrgItem.CollapseEvent));
+                item.RaiseEvent(new RoutedEventArgs(OrgItem.CollapseEvent));
         }
 
         /// <summary>
@@ -174,26 +174,26 @@ namespace PELREREN.Lync.AddIn.Controls
 
         static OrgItem()
         {
-            tm = new System.Timers.Timer();
+            DoubleClickTimer = new System.Timers.Timer();
             // The default style key points at OrgItem, so the theme style for this type supplies
             // the template and its PART_ parts.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(OrgItem), new FrameworkPropertyMetadata(typeof(OrgItem)));
-            tm.Interval = 300;
-            tm.Elapsed += new ElapsedEventHandler(tm_Elapsed);
+            DoubleClickTimer.Interval = 300;
+            DoubleClickTimer.Elapsed += new ElapsedEventHandler(DoubleClickTimer_Elapsed);
         }
 
         /// <summary>
         /// TimerEvent
         /// </summary>
-        public static void tm_Elapsed(object sender, ElapsedEventArgs e)
+        public static void DoubleClickTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            tm.Stop();
+            DoubleClickTimer.Stop();
 
             // A double-click counts only when the same item took both presses before this tick. A
             // single press, or presses on two different items, just clear the slots.
-            if (IsDDCheck[0] != null && IsDDCheck[1] != null && IsDDCheck[0] == IsDDCheck[1])
+            if (DoubleClickItems[0] != null && DoubleClickItems[1] != null && DoubleClickItems[0] == DoubleClickItems[1])
             {
-                OrgItem TempOrgItem = IsDDCheck[0];
+                OrgItem pressedItem = DoubleClickItems[0];
 
                 // System.Timers.Timer raises Elapsed on a thread-pool thread, so the view-model
                 // lists and the new window must be reached through the WPF dispatcher. Invoke
@@ -206,7 +206,7 @@ namespace PELREREN.Lync.AddIn.Controls
                     List<OrgItemViewModel> TempList = null;
 
                     // IsSearch picks the candidate list: search results or the whole chart.
-                    if (TempOrgItem.ViewModel.IsSearch)
+                    if (pressedItem.ViewModel.IsSearch)
                     {
                         TempList = App.ViewModel.SearchAllItem;
                     }
@@ -222,7 +222,7 @@ namespace PELREREN.Lync.AddIn.Controls
 
                     if (ExtendIsChecked == 0)
                     {
-                        sips.Add(new MessageRecipientInfo() { UserSip = TempOrgItem.ViewModel.Model.Sip, DisplayName = TempOrgItem.ViewModel.Model.Displayname });
+                        sips.Add(new MessageRecipientInfo() { UserSip = pressedItem.ViewModel.Model.Sip, DisplayName = pressedItem.ViewModel.Model.Displayname });
                     }
                     else
                     {
@@ -257,8 +257,8 @@ namespace PELREREN.Lync.AddIn.Controls
             }
 
             // Cleared on every tick, match or not, so each double-click needs two fresh presses.
-            IsDDCheck[0] = null;
-            IsDDCheck[1] = null;
+            DoubleClickItems[0] = null;
+            DoubleClickItems[1] = null;
         }
         #endregion
 
@@ -299,15 +299,15 @@ namespace PELREREN.Lync.AddIn.Controls
                 ViewModel.PART_HitArea.ContextMenu.AddHandler(MenuItem.ClickEvent, new RoutedEventHandler(MenuClick));
 
                 // Left presses on the quick-menu images inside the item arrive here.
-                // QUickMenuClick filters them.
-                ViewModel.PART_HitArea.AddHandler(Border.MouseLeftButtonDownEvent, new RoutedEventHandler(QUickMenuClick));
+                // QuickMenuClick filters them.
+                ViewModel.PART_HitArea.AddHandler(Border.MouseLeftButtonDownEvent, new RoutedEventHandler(QuickMenuClick));
             }
         }
 
         /// <summary>
         /// 快速選單
         /// </summary>
-        public void QUickMenuClick(object o, RoutedEventArgs e)
+        public void QuickMenuClick(object o, RoutedEventArgs e)
         {
             // Only a press on an Image inside a ContentPresenter, tagged as a quick menu, acts.
             // The Image's DataContext supplies the contact, not this item.
@@ -369,7 +369,7 @@ namespace PELREREN.Lync.AddIn.Controls
                                     {
                                         if (s.IsChecked == true)
                                         {
-                                            // Same selection rule as in tm_Elapsed.
+                                            // Same selection rule as in DoubleClickTimer_Elapsed.
                                             return s.Parent.IsChecked == null || s.Parent.IsChecked == false;
                                         }
                                     }
@@ -419,7 +419,7 @@ namespace PELREREN.Lync.AddIn.Controls
                                     {
                                         if (s.IsChecked == true)
                                         {
-                                            // Same selection rule as in tm_Elapsed.
+                                            // Same selection rule as in DoubleClickTimer_Elapsed.
                                             return s.Parent.IsChecked == null || s.Parent.IsChecked == false;
                                         }
                                     }
@@ -535,16 +535,16 @@ namespace PELREREN.Lync.AddIn.Controls
         {
             // A further press inside the window overwrites slot 1, so only the first and the
             // latest press are compared.
-            if (OrgItem.IsDDCheck[0] == null)
+            if (OrgItem.DoubleClickItems[0] == null)
             {
-                OrgItem.IsDDCheck[0] = this;
+                OrgItem.DoubleClickItems[0] = this;
             }
             else
             {
-                OrgItem.IsDDCheck[1] = this;
+                OrgItem.DoubleClickItems[1] = this;
             }
 
-            OrgItem.tm.Start();
+            OrgItem.DoubleClickTimer.Start();
 
             Keyboard.Focus(ViewModel.PART_HitArea);
         }
@@ -599,7 +599,7 @@ namespace PELREREN.Lync.AddIn.Controls
                                 {
                                     if (s.IsChecked == true)
                                     {
-                                        // Same selection rule as in tm_Elapsed.
+                                        // Same selection rule as in DoubleClickTimer_Elapsed.
                                         return s.Parent.IsChecked == null || s.Parent.IsChecked == false;
                                     }
                                 }
@@ -711,7 +711,7 @@ namespace PELREREN.Lync.AddIn.Controls
 
             if (IsClickedDrag && e.LeftButton == MouseButtonState.Pressed)
             {
-                string TempList = null;
+                string sipList = null;
 
                 if (ViewModel.IsSearch)
                 {
@@ -721,7 +721,7 @@ namespace PELREREN.Lync.AddIn.Controls
                         {
                             if (s.IsChecked == true)
                             {
-                                // Same selection rule as in tm_Elapsed.
+                                // Same selection rule as in DoubleClickTimer_Elapsed.
                                 return s.Parent.IsChecked == null || s.Parent.IsChecked == false;
                             }
                         }
@@ -733,7 +733,7 @@ namespace PELREREN.Lync.AddIn.Controls
                     {
                         // The payload is the SIPs joined with ';' plus a trailing one. For
                         // example, two items give "sipA;sipB;".
-                        TempList = TempList + s.Model.Sip + ";";
+                        sipList = sipList + s.Model.Sip + ";";
                     });
                 }
                 else
@@ -753,19 +753,19 @@ namespace PELREREN.Lync.AddIn.Controls
                     .ToList()
                     .ForEach(s =>
                     {
-                        TempList = TempList + s.Model.Sip + ";";
+                        sipList = sipList + s.Model.Sip + ";";
                     });
                 }
 
                 // Null means no checked item qualified, so the dragged item's own SIP is sent,
                 // without a separator.
-                if (TempList == null)
+                if (sipList == null)
                 {
                     DragDrop.DoDragDrop(this, new DataObject(DataFormats.Text, ViewModel.Model.Sip), DragDropEffects.Copy | DragDropEffects.Scroll);
                 }
                 else
                 {
-                    DragDrop.DoDragDrop(this, new DataObject(DataFormats.Text, TempList), DragDropEffects.Copy | DragDropEffects.Scroll);
+                    DragDrop.DoDragDrop(this, new DataObject(DataFormats.Text, sipList), DragDropEffects.Copy | DragDropEffects.Scroll);
                 }
 
                 // DoDragDrop blocks until the drop ends. Clearing the flag afterwards stops
