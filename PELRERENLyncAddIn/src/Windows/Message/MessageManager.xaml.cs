@@ -56,7 +56,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             // ListData.
             ListData.UserKey = App.ViewModel.RootItem.Model.UserKey;
             ListData.Lang = App.ViewModel.RootItem.Model.Lang;
-            GetMox();
+            GetMessageBox();
         }
         #endregion
 
@@ -77,7 +77,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// <summary>
         /// 呼叫箱子
         /// </summary>
-        private void GetMox()
+        private void GetMessageBox()
         {
             MessageBox.ItemsSource = null;
 
@@ -88,65 +88,65 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             ViewModel.Model.SelfSip = LogModel.SelfSip;
             ViewModel.Model.Version = LogModel.Version;
             DataSet TempData = WebAccess.GetData<MessageBoxInfo>(Setting.WebServiceURL + "GetMessageBox", ViewModel.Model);
-            List<MessageBoxViewModel> temp = new List<MessageBoxViewModel>();
+            List<MessageBoxViewModel> boxes = new List<MessageBoxViewModel>();
             foreach (DataRow row in TempData.Tables[0].Rows)
             {
-                MessageBoxViewModel Temp = new MessageBoxViewModel();
-                Temp.Model = new MessageBoxInfo();
-                Temp.Model.BoxKey = row[0].ToString();
-                Temp.Model.BoxPKey = row[1].ToString();
-                Temp.Model.Name = row[2].ToString();
-                Temp.Model.BoxType = Convert.ToInt32(row[3].ToString());
-                Temp.Model.UserKey = ViewModel.Model.UserKey;
+                MessageBoxViewModel box = new MessageBoxViewModel();
+                box.Model = new MessageBoxInfo();
+                box.Model.BoxKey = row[0].ToString();
+                box.Model.BoxPKey = row[1].ToString();
+                box.Model.Name = row[2].ToString();
+                box.Model.BoxType = Convert.ToInt32(row[3].ToString());
+                box.Model.UserKey = ViewModel.Model.UserKey;
 
                 // Type 5 is the box with clean and restore. Types below 5 are the built-in boxes:
                 // they accept new sub-boxes but cannot be renamed or deleted. Types above 5 are
                 // user boxes. BoxDel is not set for them here, so it keeps its default unless a
                 // child is added later.
-                if (Temp.Model.BoxType < 5)
+                if (box.Model.BoxType < 5)
                 {
-                    Temp.BoxAdd = true;
-                    Temp.BoxEdit = false;
-                    Temp.BoxDel = false;
-                    Temp.BoxCleanVisibility = System.Windows.Visibility.Collapsed;
+                    box.BoxAdd = true;
+                    box.BoxEdit = false;
+                    box.BoxDel = false;
+                    box.BoxCleanVisibility = System.Windows.Visibility.Collapsed;
 
-                    if (Temp.Model.BoxType == 1)
+                    if (box.Model.BoxType == 1)
                     {
-                        Temp.IconType = Enum.MessageBoxIconType.Receive;
+                        box.IconType = Enum.MessageBoxIconType.Receive;
                     }
-                    else if (Temp.Model.BoxType == 2)
+                    else if (box.Model.BoxType == 2)
                     {
-                        Temp.IconType = Enum.MessageBoxIconType.Send;
+                        box.IconType = Enum.MessageBoxIconType.Send;
                     }
                     else
                     {
-                        Temp.IconType = Enum.MessageBoxIconType.Save;
+                        box.IconType = Enum.MessageBoxIconType.Save;
                     }
                 }
-                else if (Temp.Model.BoxType == 5)
+                else if (box.Model.BoxType == 5)
                 {
-                    Temp.BoxAdd = false;
-                    Temp.BoxEdit = false;
-                    Temp.BoxDel = false;
-                    Temp.BoxCleanVisibility = System.Windows.Visibility.Visible;
+                    box.BoxAdd = false;
+                    box.BoxEdit = false;
+                    box.BoxDel = false;
+                    box.BoxCleanVisibility = System.Windows.Visibility.Visible;
 
-                    Temp.IconType = Enum.MessageBoxIconType.Clean;
+                    box.IconType = Enum.MessageBoxIconType.Clean;
                 }
                 else
                 {
-                    Temp.BoxAdd = true;
-                    Temp.BoxEdit = true;
+                    box.BoxAdd = true;
+                    box.BoxEdit = true;
 
-                    Temp.IconType = Enum.MessageBoxIconType.Custom;
+                    box.IconType = Enum.MessageBoxIconType.Custom;
                 }
 
-                temp.Add(Temp);
+                boxes.Add(box);
 
                 // The rows under "TOP" become the roots, kept under the hidden ViewModel, and the
                 // tree is bound to ViewModel.Child.
-                if (Temp.Model.BoxPKey == "TOP")
+                if (box.Model.BoxPKey == "TOP")
                 {
-                    Temp.Parent = ViewModel;
+                    box.Parent = ViewModel;
                 }
                 else
                 {
@@ -154,13 +154,13 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     // Single throws unless exactly one earlier row has this BoxKey. Each parent
                     // row must therefore come before its children in the result, and BoxKeys must
                     // be unique. Otherwise the whole load fails.
-                    Temp.Parent = temp.Single(s => s.Model.BoxKey == Temp.Model.BoxPKey);
+                    box.Parent = boxes.Single(s => s.Model.BoxKey == box.Model.BoxPKey);
                 }
 
                 // Once a box has a child it shows the expand button and can no longer be deleted.
                 // The menu binding reads BoxDel, so a parent is never deletable from the menu.
-                Temp.Parent.ExtendButtonVisibility = System.Windows.Visibility.Visible;
-                Temp.Parent.BoxDel = false;
+                box.Parent.ExtendButtonVisibility = System.Windows.Visibility.Visible;
+                box.Parent.BoxDel = false;
             }
 
             // Assumes at least one root box. An empty result throws here. Selecting the first root
@@ -209,18 +209,18 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                 NumberSet();
 
-                Dictionary<string, List<string>> temp = new Dictionary<string, List<string>>();
+                Dictionary<string, List<string>> recipients = new Dictionary<string, List<string>>();
 
                 if (tempData.Tables.Count > 2)
                 {
                     foreach (DataRow row in tempData.Tables[2].Rows)
                     {
-                        if (!temp.ContainsKey(row[0].ToString()))
+                        if (!recipients.ContainsKey(row[0].ToString()))
                         {
-                            temp.Add(row[0].ToString(), new List<string>());
+                            recipients.Add(row[0].ToString(), new List<string>());
                         }
 
-                        temp[row[0].ToString()].Add(row[1].ToString());
+                        recipients[row[0].ToString()].Add(row[1].ToString());
                     }
                 }
 
@@ -234,17 +234,17 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     // When table 2 is present, every message in table 0 must have at least one
                     // recipient row, or the dictionary lookup throws. That throw is caught below
                     // and leaves the list partly filled.
-                    if (temp.Count > 0)
+                    if (recipients.Count > 0)
                     {
-                        if (temp[item.MessageKey].Count == 1)
+                        if (recipients[item.MessageKey].Count == 1)
                         {
-                            item.Name = temp[item.MessageKey][0];
+                            item.Name = recipients[item.MessageKey][0];
                         }
                         else
                         {
                             // With three recipients the name becomes the first recipient plus a
                             // count of 2, formatted by Lang_RecipientCount.
-                            item.Name = string.Format(Setting.Lang_RecipientCount, temp[item.MessageKey][0], (temp[item.MessageKey].Count - 1));
+                            item.Name = string.Format(Setting.Lang_RecipientCount, recipients[item.MessageKey][0], (recipients[item.MessageKey].Count - 1));
                         }
                     }
 
@@ -280,30 +280,30 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             TempViewModel.IsExtend = true;
             TempViewModel.BoxDel = false;
 
-            MessageBoxViewModel temp = new MessageBoxViewModel();
+            MessageBoxViewModel newBox = new MessageBoxViewModel();
             // The box is not sent to the service yet. Its empty Name marks it as new, so
-            // BoxChangeSave adds it and BoxChangeCanel removes it.
-            temp.Model.BoxKey = Setting.TimeKey;
-            temp.Model.BoxPKey = TempViewModel.Model.BoxKey;
+            // BoxChangeSave adds it and BoxChangeCancel removes it.
+            newBox.Model.BoxKey = Setting.TimeKey;
+            newBox.Model.BoxPKey = TempViewModel.Model.BoxKey;
             if (TempViewModel.Model.BoxType < 5)
             {
                 // A sub-box of a built-in box gets the parent type plus 5, for example 1 becomes
                 // 6. A sub-box of a custom box copies the parent type. Either way the value modulo
-                // 5 matches the root, which is what DropChacked compares.
-                temp.Model.BoxType = TempViewModel.Model.BoxType + 5;
+                // 5 matches the root, which is what DropChecked compares.
+                newBox.Model.BoxType = TempViewModel.Model.BoxType + 5;
             }
             else
             {
-                temp.Model.BoxType = TempViewModel.Model.BoxType;
+                newBox.Model.BoxType = TempViewModel.Model.BoxType;
             }
-            temp.Model.Lang = TempViewModel.Model.Lang;
-            temp.Model.UserKey = TempViewModel.Model.UserKey;
+            newBox.Model.Lang = TempViewModel.Model.Lang;
+            newBox.Model.UserKey = TempViewModel.Model.UserKey;
 
-            temp.EditBoxCleanVisibility = System.Windows.Visibility.Visible;
+            newBox.EditBoxCleanVisibility = System.Windows.Visibility.Visible;
 
-            // Setting Parent is what puts the new box in the tree. BoxChangeCanel undoes this by
+            // Setting Parent is what puts the new box in the tree. BoxChangeCancel undoes this by
             // setting Parent to null.
-            temp.Parent = TempViewModel;
+            newBox.Parent = TempViewModel;
         }
         #endregion
 
@@ -325,10 +325,10 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         private void DelItem_MenuClick(object sender, RoutedEventArgs e)
         {
             MessageBoxViewModel TempViewModel = (sender as MenuItem).DataContext as MessageBoxViewModel;
-            // The name is cleared first so that BoxChangeCanel treats the box as new and takes it
+            // The name is cleared first so that BoxChangeCancel treats the box as new and takes it
             // out of the tree before the delete request goes out.
             TempViewModel.Model.Name = "";
-            BoxChangeCanel(TempViewModel);
+            BoxChangeCancel(TempViewModel);
 
             TempViewModel.Model.SelfSip = LogModel.SelfSip;
             TempViewModel.Model.Version = LogModel.Version;
@@ -400,7 +400,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 }
                 else
                 {
-                    BoxChangeCanel(TempViewModel);
+                    BoxChangeCancel(TempViewModel);
                 }
             }
         }
@@ -424,12 +424,12 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 }
                 else
                 {
-                    BoxChangeCanel(TempViewModel);
+                    BoxChangeCancel(TempViewModel);
                 }
             }
             else if (e.Key == Key.Escape)
             {
-                BoxChangeCanel(TempViewModel);
+                BoxChangeCancel(TempViewModel);
             }
         }
         #endregion
@@ -462,7 +462,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// <summary>
         /// 取消
         /// </summary>
-        private void BoxChangeCanel(MessageBoxViewModel TempViewModel)
+        private void BoxChangeCancel(MessageBoxViewModel TempViewModel)
         {
             // Only a box that was never saved has an empty name. Any other box just leaves edit
             // mode.
@@ -503,14 +503,14 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             // Subject takes the remaining width. The fixed columns plus 28 for chrome are
             // subtracted, and the result is never below 150. In a 600-wide list, 50+120+165+25+28
             // = 388, so Subject gets 212.
-            double Temp = MessageTypeColumn.ActualWidth + SenderColumn.ActualWidth + DateColumn.ActualWidth + FileColumn.ActualWidth + 28;
-            if (MessageListGrid.ActualWidth - Temp < 150)
+            double fixedWidth = MessageTypeColumn.ActualWidth + SenderColumn.ActualWidth + DateColumn.ActualWidth + FileColumn.ActualWidth + 28;
+            if (MessageListGrid.ActualWidth - fixedWidth < 150)
             {
                 SubjectColumn.Width = 150;
             }
             else
             {
-                SubjectColumn.Width = MessageListGrid.ActualWidth - Temp;
+                SubjectColumn.Width = MessageListGrid.ActualWidth - fixedWidth;
             }
         }
 
@@ -537,8 +537,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         {
             // The sender column is held between 60 and 120. The other fixed columns are reset to
             // their XAML widths whenever a cell resizes.
-            Size TempSize = e.NewSize;
-            if (TempSize.Width > 120)
+            if (e.NewSize.Width > 120)
             {
                 SenderColumn.Width = 120;
             }
@@ -596,12 +595,12 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         {
             // Finds the first page of the current group of five. Page 7 gives 5, so the buttons
             // show 6 to 10. Each button is hidden once the running number reaches MaxPage.
-            int Temp = (ListData.Page - 1) / 5 * 5;
-            Num1.Content = ++Temp;
+            int number = (ListData.Page - 1) / 5 * 5;
+            Num1.Content = ++number;
             Num1.Visibility = System.Windows.Visibility.Visible;
-            // This compares the page with the number just shown on Num1, since ++Temp has already
+            // This compares the page with the number just shown on Num1, since ++number has already
             // stepped it.
-            if (ListData.Page == Temp)
+            if (ListData.Page == number)
             {
                 Num1.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
                 Num1.FontWeight = System.Windows.FontWeights.Bold;
@@ -612,7 +611,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 Num1.FontWeight = System.Windows.FontWeights.Normal;
             }
 
-            if (Temp == ListData.MaxPage)
+            if (number == ListData.MaxPage)
             {
                 Num2.Visibility = System.Windows.Visibility.Collapsed;
                 Num3.Visibility = System.Windows.Visibility.Collapsed;
@@ -621,9 +620,9 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             }
             else
             {
-                Num2.Content = ++Temp;
+                Num2.Content = ++number;
                 Num2.Visibility = System.Windows.Visibility.Visible;
-                if (ListData.Page == Temp)
+                if (ListData.Page == number)
                 {
                     Num2.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
                     Num2.FontWeight = System.Windows.FontWeights.Bold;
@@ -634,7 +633,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                     Num2.FontWeight = System.Windows.FontWeights.Normal;
                 }
 
-                if (Temp == ListData.MaxPage)
+                if (number == ListData.MaxPage)
                 {
                     Num3.Visibility = System.Windows.Visibility.Collapsed;
                     Num4.Visibility = System.Windows.Visibility.Collapsed;
@@ -642,9 +641,9 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 }
                 else
                 {
-                    Num3.Content = ++Temp;
+                    Num3.Content = ++number;
                     Num3.Visibility = System.Windows.Visibility.Visible;
-                    if (ListData.Page == Temp)
+                    if (ListData.Page == number)
                     {
                         Num3.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
                         Num3.FontWeight = System.Windows.FontWeights.Bold;
@@ -655,16 +654,16 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                         Num3.FontWeight = System.Windows.FontWeights.Normal;
                     }
 
-                    if (Temp == ListData.MaxPage)
+                    if (number == ListData.MaxPage)
                     {
                         Num4.Visibility = System.Windows.Visibility.Collapsed;
                         Num5.Visibility = System.Windows.Visibility.Collapsed;
                     }
                     else
                     {
-                        Num4.Content = ++Temp;
+                        Num4.Content = ++number;
                         Num4.Visibility = System.Windows.Visibility.Visible;
-                        if (ListData.Page == Temp)
+                        if (ListData.Page == number)
                         {
                             Num4.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
                             Num4.FontWeight = System.Windows.FontWeights.Bold;
@@ -675,15 +674,15 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                             Num4.FontWeight = System.Windows.FontWeights.Normal;
                         }
 
-                        if (Temp == ListData.MaxPage)
+                        if (number == ListData.MaxPage)
                         {
                             Num5.Visibility = System.Windows.Visibility.Collapsed;
                         }
                         else
                         {
-                            Num5.Content = ++Temp;
+                            Num5.Content = ++number;
                             Num5.Visibility = System.Windows.Visibility.Visible;
-                            if (ListData.Page == Temp)
+                            if (ListData.Page == number)
                             {
                                 Num5.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
                                 Num5.FontWeight = System.Windows.FontWeights.Bold;
@@ -757,7 +756,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// <summary>
         /// 輸入框顯示控制
         /// </summary>
-        private void SearchTextIn_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void SearchTextIn_IsKeyboardFocusedChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Wired to IsKeyboardFocusedChanged: while the field has keyboard focus the placeholder
             // is hidden; without it, the placeholder shows only for empty text.
@@ -877,7 +876,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
                     try
                     {
-                        // The key "MessageItems" must match the one DropChacked and
+                        // The key "MessageItems" must match the one DropChecked and
                         // Box_PreviewDrop read.
                         DataObject obj = new DataObject("MessageItems", SelectedItems);
                         DragDrop.DoDragDrop(this, obj, DragDropEffects.Copy | DragDropEffects.Scroll);
@@ -902,7 +901,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
         private void Box_PreviewDragOver(object sender, DragEventArgs e)
         {
-            if (!DropChacked(sender, e))
+            if (!DropChecked(sender, e))
             {
                 e.Effects = DragDropEffects.None;
             }
@@ -910,7 +909,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
         private void Box_PreviewDragEnter(object sender, DragEventArgs e)
         {
-            if (!DropChacked(sender, e))
+            if (!DropChecked(sender, e))
             {
                 e.Effects = DragDropEffects.None;
             }
@@ -923,11 +922,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// always allowed. Otherwise it is refused when the target is the selected box itself or
         /// when the two remainders differ.
         /// </summary>
-        private Boolean DropChacked(object sender, DragEventArgs e)
+        private Boolean DropChecked(object sender, DragEventArgs e)
         {
-            List<MessageLIstItemInfo> Temp = (List<MessageLIstItemInfo>)e.Data.GetData("MessageItems");
+            List<MessageLIstItemInfo> items = (List<MessageLIstItemInfo>)e.Data.GetData("MessageItems");
 
-            if (Temp == null || Temp.Count == 0)
+            if (items == null || items.Count == 0)
             {
                 return false;
             }
@@ -936,16 +935,16 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             MessageBoxViewModel ViewModelOld = (MessageBoxViewModel)MessageBox.SelectedItem;
 
             //判斷原始箱子和目標箱子格式是否一樣
-            int TempT = ViewModelNew.Model.BoxType % 5;
+            int targetType = ViewModelNew.Model.BoxType % 5;
             // The source box is whatever the tree has selected, not where the dragged items came
             // from. The dragged items always come from the list of the selected box, so both agree
             // as long as the selection does not change during the drag.
-            int TempS = ViewModelOld.Model.BoxType % 5;
-            if (ViewModelNew.Model.BoxKey != ViewModelOld.Model.BoxKey && TempT == 0)
+            int sourceType = ViewModelOld.Model.BoxType % 5;
+            if (ViewModelNew.Model.BoxKey != ViewModelOld.Model.BoxKey && targetType == 0)
             {
                 return true;
             }
-            else if (ViewModelNew.Model.BoxKey == ViewModelOld.Model.BoxKey || TempT != TempS)
+            else if (ViewModelNew.Model.BoxKey == ViewModelOld.Model.BoxKey || targetType != sourceType)
             {
                 return false;
             }
@@ -954,7 +953,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
         private void Box_PreviewDrop(object sender, DragEventArgs e)
         {
-            if (DropChacked(sender, e))
+            if (DropChecked(sender, e))
             {
                 List<MessageLIstItemInfo> TempItemInfo = (List<MessageLIstItemInfo>)e.Data.GetData("MessageItems");
                 MessageBoxViewModel ViewModelNew = (MessageBoxViewModel)((FrameworkElement)sender).DataContext;
@@ -1007,9 +1006,9 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         /// </summary>
         private void Bt_New_Click(object sender, RoutedEventArgs e)
         {
-            MessageWindow Message = new MessageWindow();
-            Message.Show();
-            App.ViewModel.MessageWindows.Add(Message);
+            MessageWindow messageWindow = new MessageWindow();
+            messageWindow.Show();
+            App.ViewModel.MessageWindows.Add(messageWindow);
         }
 
         /// <summary>
@@ -1026,16 +1025,16 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 List<MessageLIstItemInfo> SelectedItems = new List<MessageLIstItemInfo>();
                 for (int i = 0; i < MessageListGrid.SelectedItems.Count; i++)
                 {
-                    MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
-                    temp.SelfSip = LogModel.SelfSip;
-                    temp.Version = LogModel.Version;
-                    SelectedItems.Add(temp);
+                    MessageLIstItemInfo item = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
+                    item.SelfSip = LogModel.SelfSip;
+                    item.Version = LogModel.Version;
+                    SelectedItems.Add(item);
                 }
 
-                MessageBoxViewModel ViewModel = (MessageBoxViewModel)MessageBox.SelectedItem;
+                MessageBoxViewModel selectedBox = (MessageBoxViewModel)MessageBox.SelectedItem;
                 MessageBoxResult result = MessageBoxResult.Yes;
                 // Deleting from type 5 asks for confirmation first. Other boxes delete at once.
-                if (ViewModel.Model.BoxType == 5)
+                if (selectedBox.Model.BoxType == 5)
                 {
                     result = System.Windows.MessageBox.Show(this, Setting.Lang_CleanDelete, Setting.Lang_Information, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                 }
@@ -1062,10 +1061,10 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 List<MessageLIstItemInfo> SelectedItems = new List<MessageLIstItemInfo>();
                 for (int i = 0; i < MessageListGrid.SelectedItems.Count; i++)
                 {
-                    MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
-                    temp.SelfSip = LogModel.SelfSip;
-                    temp.Version = LogModel.Version;
-                    SelectedItems.Add(temp);
+                    MessageLIstItemInfo item = (MessageLIstItemInfo)MessageListGrid.SelectedItems[i];
+                    item.SelfSip = LogModel.SelfSip;
+                    item.Version = LogModel.Version;
+                    SelectedItems.Add(item);
                 }
 
                 WebAccess.GetData<List<MessageLIstItemInfo>>(Setting.WebServiceURL + "SetMessageRestore", SelectedItems);
@@ -1085,11 +1084,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             else
             {
                 // Reply, reply all and forward act only on the first selected message.
-                MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
+                MessageLIstItemInfo item = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
 
-                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.All);
-                Message.Show();
-                App.ViewModel.MessageWindows.Add(Message);
+                MessageWindow messageWindow = new MessageWindow(item.MessageKey, item.Box, ReturnMessageType.All);
+                messageWindow.Show();
+                App.ViewModel.MessageWindows.Add(messageWindow);
             }
         }
 
@@ -1104,11 +1103,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             }
             else
             {
-                MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
+                MessageLIstItemInfo item = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
 
-                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.retrun);
-                Message.Show();
-                App.ViewModel.MessageWindows.Add(Message);
+                MessageWindow messageWindow = new MessageWindow(item.MessageKey, item.Box, ReturnMessageType.retrun);
+                messageWindow.Show();
+                App.ViewModel.MessageWindows.Add(messageWindow);
             }
         }
 
@@ -1123,11 +1122,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             }
             else
             {
-                MessageLIstItemInfo temp = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
+                MessageLIstItemInfo item = (MessageLIstItemInfo)MessageListGrid.SelectedItems[0];
 
-                MessageWindow Message = new MessageWindow(temp.MessageKey, temp.Box, ReturnMessageType.Forward);
-                Message.Show();
-                App.ViewModel.MessageWindows.Add(Message);
+                MessageWindow messageWindow = new MessageWindow(item.MessageKey, item.Box, ReturnMessageType.Forward);
+                messageWindow.Show();
+                App.ViewModel.MessageWindows.Add(messageWindow);
             }
         }
         #endregion
