@@ -56,7 +56,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             GetData();
         }
 
-        public MessageWindow(string MessageKey, string BoxKey, ReturnMessageType Gubun)
+        public MessageWindow(string MessageKey, string BoxKey, ReturnMessageType returnType)
         {
             InitializeComponent();
 
@@ -67,7 +67,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             MessageModel.UserKey = App.ViewModel.RootItem.Model.UserKey;
             MessageModel.MessageKey = MessageKey;
             MessageModel.BoxKey = BoxKey;
-            MessageModel.ReturnType = Gubun;
+            MessageModel.ReturnType = returnType;
             GetData();
         }
 
@@ -194,8 +194,8 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         {
             if (IsRun)
             {
-                var V = MessageBox.Show(this, AddinSetting.Setting.Lang_SendClose, AddinSetting.Setting.Lang_Information, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
-                if (V == MessageBoxResult.No)
+                var result = MessageBox.Show(this, AddinSetting.Setting.Lang_SendClose, AddinSetting.Setting.Lang_Information, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+                if (result == MessageBoxResult.No)
                 {
                     e.Cancel = true;
                 }
@@ -374,7 +374,6 @@ namespace PELREREN.Lync.AddIn.Windows.Message
         {
             if (th != null)
             {
-                var Ts = th.ThreadState;
                 th.Abort();
                 th = null;
             }
@@ -413,7 +412,7 @@ namespace PELREREN.Lync.AddIn.Windows.Message
                 if (WriteRecipientIn.Text.Length > 1)
                 {
                     ThStop();
-                    th = new Thread(AutoComplate);
+                    th = new Thread(AutoComplete);
                     th.Start(new String[] { WriteRecipientIn.Text });
                     WriteRecipientIn.Text = "";
                 }
@@ -427,11 +426,11 @@ namespace PELREREN.Lync.AddIn.Windows.Message
             e.Handled = true;
 
             ThStop();
-            th = new Thread(AutoComplate);
+            th = new Thread(AutoComplete);
             th.Start(Sip);
         }
 
-        private void AutoComplate(object o)
+        private void AutoComplete(object o)
         {
             String[] Sip = (String[])o;
             try
@@ -569,12 +568,12 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
         private void Obj_Del(object sender)
         {
-            UIElement d = (FrameworkElement)sender;
+            FrameworkElement d = (FrameworkElement)sender;
 
             WriteRecipientPanel.Children.Remove(d);
             WriteFilePanel.Children.Remove(d);
 
-            object TempModel = ((FrameworkElement)d).DataContext;
+            object TempModel = d.DataContext;
 
             if (MessageModel.Recipients.Where(s => s == TempModel).Count() > 0)
                 MessageModel.Recipients.Remove(MessageModel.Recipients.Single(s => s == TempModel));
@@ -692,21 +691,21 @@ namespace PELREREN.Lync.AddIn.Windows.Message
 
         private void Bt_Del_Click(object sender, RoutedEventArgs e)
         {
-            MessageLIstItemInfo hsd = new MessageLIstItemInfo();
-            hsd.MessageKey = MessageModel.MessageKey;
-            hsd.Box = MessageModel.BoxKey;
-            hsd.UserKey = MessageModel.UserKey;
-            hsd.BoxType = MessageModel.BoxType;
+            MessageLIstItemInfo item = new MessageLIstItemInfo();
+            item.MessageKey = MessageModel.MessageKey;
+            item.Box = MessageModel.BoxKey;
+            item.UserKey = MessageModel.UserKey;
+            item.BoxType = MessageModel.BoxType;
 
             var result = MessageBoxResult.Yes;
-            if (hsd.BoxType == 5)
+            if (item.BoxType == 5)
                 result = MessageBox.Show(this, AddinSetting.Setting.Lang_CleanDelete, AddinSetting.Setting.Lang_Information, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
 
             if (result == MessageBoxResult.Yes)
             {
-                hsd.SelfSip = AddinSetting.LogModel.SelfSip;
-                hsd.Version = AddinSetting.LogModel.Version;
-                WebAccess.GetData<List<MessageLIstItemInfo>>(AddinSetting.Setting.WebServiceURL + "SetMessageDelete", new List<MessageLIstItemInfo>() { hsd });
+                item.SelfSip = AddinSetting.LogModel.SelfSip;
+                item.Version = AddinSetting.LogModel.Version;
+                WebAccess.GetData<List<MessageLIstItemInfo>>(AddinSetting.Setting.WebServiceURL + "SetMessageDelete", new List<MessageLIstItemInfo>() { item });
 
                 this.Close();
             }
