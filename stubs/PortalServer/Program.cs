@@ -1,8 +1,8 @@
-// Stand-in for the portal web service that the add-in calls (../shared/portal-api.md), and for the
-// update folder that EPUpdate and the add-in download from. It works in memory on its own data file
-// of an organisation (org.json, or --data FILE) and serves LyncAddin/Install/update/<file> from the
-// folder given with --update FOLDER. Bind it to this machine (--urls http://127.0.0.1:PORT); the
-// programs reach it unchanged through http_proxy, and Kestrel answers the absolute URLs a proxy gets.
+// Stand-in for the portal web service that the add-in calls, and for the update folder that
+// EPUpdate and the add-in download from. It works in memory on its own data file of an organisation
+// (org.json, or --data FILE) and serves LyncAddin/Install/update/<file> from the folder given with
+// --update FOLDER. Bind it to this machine (--urls http://127.0.0.1:PORT); the programs reach it
+// unchanged through http_proxy, and Kestrel answers the absolute URLs a proxy gets.
 using Newtonsoft.Json;
 using PELREREN.Lync.PortalServer;
 

@@ -6,16 +6,16 @@ using Xunit;
 namespace PELREREN.Lync.Tests
 {
     /// <summary>
-    /// The add-in's jobs through WebAccess and the models, making the calls that its code makes and
+    /// The add-in's web calls through WebAccess and the models, made as its code makes them and
     /// reading the columns it reads, against the portal stand-in.
     /// </summary>
     [Collection("portal")]
-    public class PortalJobTests
+    public class PortalTests
     {
         const string FileUrl = "http://portal.example/lyncaddin/Message/";
         readonly PortalFixture portal;
 
-        public PortalJobTests(PortalFixture portal)
+        public PortalTests(PortalFixture portal)
         {
             this.portal = portal;
         }
